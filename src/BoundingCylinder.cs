@@ -1,0 +1,94 @@
+using UnityEngine;
+
+/// <summary>
+/// Vertical cylinder around the Y axis through center, tested in the XZ plane.
+/// </summary>
+public struct BoundingCylinder
+{
+    public readonly Vector3 center;
+    public readonly float radius;
+    public readonly float height;
+
+    float bottomZ;
+
+    public BoundingCylinder(Vector3 center, float radius, float height)
+    {
+        this.center = center;
+        this.radius = radius;
+        this.height = height;
+
+        // Derived from the Z coordinate, while IntersectRay compares it with ray heights on Y.
+        bottomZ = center.z - height / 2;
+    }
+    
+    public bool Contains(Vector3 point)
+    {
+        return false;
+    }
+
+    Vector3 WorldToLocal(Vector3 position)
+    {
+        return position - center;
+    }
+    
+    public bool IntersectRay(Ray ray, out float distance)
+    {
+        var rayOrigin = ray.origin;
+        var rayDirection = ray.direction;
+
+        float cx = center.x;
+        float cz = center.z;
+
+        Debug.LogError("Недоделано");
+        
+        // Solves |(origin + t*dir - center) in XZ| = radius; A is zero for a vertical ray, and
+        // then t becomes infinite or NaN.
+        float A = rayDirection.x * rayDirection.x + (rayDirection.z) * (rayDirection.z);
+        float B = 2 * (rayDirection.x * (rayOrigin.x - cx) + rayDirection.z * (rayOrigin.z - cz));
+        float C = (rayOrigin.x - cx) * (rayOrigin.x - cx) + (rayOrigin.z - cz) * (rayOrigin.z - cz) - radius * radius;
+
+        float discriminant = B * B - 4 * A * C;
+
+        if (discriminant < 0)
+        {
+            distance = 0;
+            return false;
+        }
+        // There are two solutions
+        float sqrtDiscriminant = Mathf.Sqrt(discriminant);
+        float t1 = (-B + sqrtDiscriminant) / (2 * A);
+        float t2 = (-B - sqrtDiscriminant) / (2 * A);
+
+        float h1 = rayOrigin.y + t1 * rayDirection.y;
+        float h2 = rayOrigin.y + t2 * rayDirection.y;
+
+        distance = float.MaxValue;
+        bool result = false;
+        
+        // The first root is checked first and the second only when the first falls outside the
+        // height range, so the nearer hit may not be the one returned.
+        if (h1 >= bottomZ && h1 <= bottomZ + height)
+        {
+            if (t1 < distance)
+            {
+                distance = t1;
+                result = true;
+            }
+        }
+        else if (h2 >= bottomZ && h2 <= bottomZ + height)
+        {
+            if (t2 < distance)
+            {
+                distance = t2;
+                result = true;
+            }
+        }
+        
+        if (result == true)
+            return true;
+        
+        distance = 0;
+        return false;
+
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty holder class.
+/// </summary>
+public class CoroutineUtils
+{
+}

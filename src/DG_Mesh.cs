@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty debug component.
+/// </summary>
+public class DG_Mesh : DebugBase
+{
+}

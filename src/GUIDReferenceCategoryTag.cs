@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GUIDReferenceCategoryTag : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

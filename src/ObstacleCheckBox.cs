@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing beyond DebugBase.
+/// </summary>
+public class ObstacleCheckBox : DebugBase
+{
+    
+}

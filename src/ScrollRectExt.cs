@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class ScrollRectExt
+{
+    public static void CenterPosition(this ScrollRect scrollRect, RectTransform element)
+    {
+        CenterPosition(scrollRect, element.anchoredPosition);
+    }
+    
+    /// <summary>
+    /// Takes absolute coordinates, assuming content that grows in one direction from its anchor.
+    /// </summary>
+    public static void CenterPosition(this ScrollRect scrollRect, Vector2 relativeToContentPosition)
+    {
+        var elementPosition = new Vector2(Mathf.Abs(relativeToContentPosition.x), Mathf.Abs(relativeToContentPosition.y));
+
+        // Each axis is adjusted only when the content has a positive size delta along it.
+        if (scrollRect.content.sizeDelta.x > 0)
+        {
+            float halfViewPortWidth = scrollRect.viewport.rect.width / 2;
+            float maxWidth = scrollRect.content.rect.width - halfViewPortWidth;
+            
+            // Maps the element position between half a viewport from each end to 0..1 and then
+            // inverts it; e.g. viewport 200 and content 1000 give range 100..900, so x = 500 gives
+            // 0.5.
+            scrollRect.horizontalNormalizedPosition = 1 - Mathf.InverseLerp(halfViewPortWidth, maxWidth, elementPosition.x);    
+        }
+        
+        if (scrollRect.content.sizeDelta.y > 0)
+        {
+            float halfViewPortWidth = scrollRect.viewport.rect.height / 2;
+            float maxWidth = scrollRect.content.rect.height - halfViewPortWidth;
+            
+            scrollRect.verticalNormalizedPosition = 1 - Mathf.InverseLerp(halfViewPortWidth, maxWidth, elementPosition.y);
+        }
+    }
+}

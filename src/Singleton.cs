@@ -1,0 +1,89 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Strange Singleton as Mono but with Action on initialization (like full control on the moment of initialization)
+/// </summary>
+public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
+{
+    /// <summary>
+    /// Cached per closed generic type T, so each singleton subclass has its own instance and flags.
+    /// </summary>
+    private static T instance;
+    private static bool exists;
+    private static bool existenceChecked;
+
+    protected abstract void OnSingletonInitialize();
+    protected abstract void OnSingletonDestroy();
+
+    public static T Instance
+    {
+        get
+        {
+            // Lazy lookup includes inactive objects; returns null when no object of type T is in
+            // the scene.
+            if (Singleton<T>.instance == null)
+            {
+                var any = FindAnyObjectByType<T>(FindObjectsInactive.Include);
+                if (any != (UnityEngine.Object)null)
+                    any.InitializeSingleton();
+            }
+            return Singleton<T>.instance;
+        }
+    }
+
+    public static bool Exists
+    {
+        get
+        {
+            if (Singleton<T>.exists || (UnityEngine.Object)Singleton<T>.instance != (UnityEngine.Object)null)
+                return true;
+            // The scene search runs at most once; after a negative result Exists stays false
+            // unless an instance initializes later.
+            if (!Singleton<T>.existenceChecked)
+            {
+                Singleton<T>.exists = (UnityEngine.Object)FindAnyObjectByType<T>(FindObjectsInactive.Include) != (UnityEngine.Object)null;
+                Singleton<T>.existenceChecked = true;
+                return Singleton<T>.exists;
+            }
+            return false;
+        }
+    }
+
+    public static bool IsSingletonInitialized { get; private set; }
+
+    public static event System.EventHandler Initialized;
+
+    private void Start()
+    {
+        InitializeSingleton();
+    }
+
+    private void OnDestroy()
+    {
+        OnSingletonDestroy();
+    }
+
+    public void InitializeSingleton()
+    {
+        // A second object reaching initialization destroys itself and keeps the first registered
+        // instance.
+        if (Singleton<T>.IsSingletonInitialized)
+        {
+            if ((UnityEngine.Object)Singleton<T>.instance != (UnityEngine.Object)this)
+            {
+                Destroy(gameObject);
+                Debug.LogError("Multiple instances of singleton. " + Singleton<T>.instance);
+            }
+        }
+        else
+        {
+            // Instance is assigned before OnSingletonInitialize so the hook can already use
+            // Instance; the flag and event follow only after the hook returns.
+            Singleton<T>.instance = this as T;
+            OnSingletonInitialize();
+            Singleton<T>.IsSingletonInitialized = true;
+            Singleton<T>.Initialized?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
