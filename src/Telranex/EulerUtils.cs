@@ -3,7 +3,7 @@ namespace Telranex
 {
     public static class EulerUtils
     {
-        public static Vector3 ToLowestEuler(Vector3 euler)
+        public static Vector3 ToLowestEuler(this Vector3 euler)
         {
             return new Vector3(ToLowestAngle(euler.x), ToLowestAngle(euler.y), ToLowestAngle(euler.z));
         }

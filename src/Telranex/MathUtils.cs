@@ -156,7 +156,7 @@ namespace Telranex
         /// <param name="endValue">Конечное значение.</param>
         /// <param name="rate">Скорость интерполяции.</param>
         /// <param name="deltaTime">Дельта время.</param>
-        public static float Damp(float curValue, float endValue, float rate, float deltaTime)
+        public static float Damp(this float curValue, float endValue, float rate, float deltaTime)
         {
             // Frame-rate independent, since the fraction covered depends only on rate * deltaTime.
             // Example: rate 10 with deltaTime 0.1 closes 1 - e^-1, about 63% of the gap.

@@ -134,7 +134,7 @@ namespace Telranex
 
                 if (resultDirections.Count > 0)
                 {
-                    var result = IEnumerableExt.Max(currentDirections, dir => resultDirections.Min(p => (p - dir).sqrMagnitude), null);
+                    var result = IEnumerableExt.Max(currentDirections, dir => Enumerable.Min(resultDirections, p => (p - dir).sqrMagnitude), null);
                     resultDirections.Add(result);
                 }
                 else

@@ -295,7 +295,7 @@ namespace Telranex.Spawn
             }
             // Taken over every point, busy or blocked ones included, so time priority is relative
             // to the whole set. It throws on an empty set.
-            float maxTime = spawnPointToComputePoints.Max(x => x.Key.FreeTime);
+            float maxTime = Enumerable.Max(spawnPointToComputePoints, x => x.Key.FreeTime);
             foreach (var spawnPointPriorityPair in spawnPointPriorities)
             {
                 spawnPointPriorityPair.Value.CalculatePriority(
