@@ -17,13 +17,14 @@ public struct BoundingCylinder
         this.radius = radius;
         this.height = height;
 
-        // Derived from the Z coordinate, while IntersectRay compares it with ray heights on Y.
-        bottomZ = center.z - height / 2;
+        // The bottom height on Y, which IntersectRay compares with ray heights.
+        bottomZ = center.y - height / 2;
     }
     
     public bool Contains(Vector3 point)
     {
-        return false;
+        Vector3 local = WorldToLocal(point);
+        return local.x * local.x + local.z * local.z <= radius * radius && point.y >= bottomZ && point.y <= bottomZ + height;
     }
 
     Vector3 WorldToLocal(Vector3 position)
@@ -39,8 +40,6 @@ public struct BoundingCylinder
         float cx = center.x;
         float cz = center.z;
 
-        Debug.LogError("Недоделано");
-        
         // Solves |(origin + t*dir - center) in XZ| = radius; A is zero for a vertical ray, and
         // then t becomes infinite or NaN.
         float A = rayDirection.x * rayDirection.x + (rayDirection.z) * (rayDirection.z);
@@ -65,8 +64,7 @@ public struct BoundingCylinder
         distance = float.MaxValue;
         bool result = false;
         
-        // The first root is checked first and the second only when the first falls outside the
-        // height range, so the nearer hit may not be the one returned.
+        // Both roots are checked, so the nearer one within the height range is returned.
         if (h1 >= bottomZ && h1 <= bottomZ + height)
         {
             if (t1 < distance)
@@ -75,7 +73,7 @@ public struct BoundingCylinder
                 result = true;
             }
         }
-        else if (h2 >= bottomZ && h2 <= bottomZ + height)
+        if (h2 >= bottomZ && h2 <= bottomZ + height)
         {
             if (t2 < distance)
             {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public abstract class OwnableObject<OwnerType, PointType> : MonoBehaviour, IDistributablePoint
+public abstract class OwnableObject<OwnerType, PointType> : MonoBehaviour, IDistributablePoint, Telranex.Spawn.RelativeSpawnDistributor.ISpawnPoint
     where OwnerType : class
     where PointType : OwnableObject<OwnerType, PointType>
 {

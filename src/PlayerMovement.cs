@@ -174,6 +174,7 @@ public class PlayerMovement : MonoBehaviour, IInteractionSpot
         {
             Move(Time.deltaTime);
             Look(Time.deltaTime);
+            JumpAndGravity(Time.deltaTime);
         }
 
         // Runs even outside Person mode, so the model keeps tracking the body while the submarine

@@ -219,7 +219,7 @@ public class SceneChanger : Singleton<SceneChanger>
             //Pause game while loading
             Time.timeScale = 0;
             //Check if the scene is not loaded - then load it
-            if(!allScenes.Find(x => x.Id == sceneId).IsLoaded || NeedToUnloadScenes(CurActiveScene.Id, loadSceneMode))
+            if(!allScenes.Find(x => x.Id == sceneId).IsLoaded || NeedToUnloadScenes(sceneId, loadSceneMode))
             {
                 sceneLoadingCor = StartCoroutine(LoadingScene(sceneId,async, loadSceneMode));
                 yield return sceneLoadingCor;

@@ -239,6 +239,12 @@ public abstract class Spawner<TSpawner, TSpawnObjectData, TSpawnObject> : Single
             isCameraInitialized = true;
         }
 
+        if (GetGraphicRangeMaximum() != prevGraphicRangeMaximum)
+        {
+            prevGraphicRangeMaximum = GetGraphicRangeMaximum();
+            RecalculateMapGrid();
+        }
+
         // Data pulled from the pool since the last frame joins the grid here, before the
         // visibility pass looks for it.
         if (delayedGridRecalcDatas.Count > 0)

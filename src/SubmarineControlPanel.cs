@@ -49,9 +49,8 @@ public class SubmarineControlPanel : MonoBehaviour
         else if (CurInteractionMode != PlayerInteractionMode.Submarine &&
             steeringWheel.transform.rotation != Quaternion.identity)
         {
-            // This reads this panel's own angles rather than the wheel's and damps x and z toward
-            // zero, dropping y at once.
-            Vector3 currentEuler = transform.eulerAngles.ToLowestEuler();
+            // Damps the wheel's own x and z toward zero, dropping y at once.
+            Vector3 currentEuler = steeringWheel.localEulerAngles.ToLowestEuler();
 
             Vector3 currentSteeringWheelEuler = new Vector3(
                 currentEuler.x.Damp(0f, resetWheelRate, Time.deltaTime),

@@ -72,21 +72,21 @@ namespace Telranex
             {
                 Vector3 direction = Vector3.zero;
 
-                // Only axes on which the child crosses a parent edge get shifted. The other axes
-                // keep a zero offset.
+                // Only axes on which the child crosses a parent edge get shifted, back to the edge
+                // it crosses. The other axes keep a zero offset.
                 if (child.min.x < parent.min.x || child.max.x > parent.max.x)
                 {
-                    direction.x = parent.min.x - child.min.x;
+                    direction.x = child.min.x < parent.min.x ? parent.min.x - child.min.x : parent.max.x - child.max.x;
                 }
 
                 if (child.min.y < parent.min.y || child.max.y > parent.max.y)
                 {
-                    direction.y = parent.min.y - child.min.y;
+                    direction.y = child.min.y < parent.min.y ? parent.min.y - child.min.y : parent.max.y - child.max.y;
                 }
 
                 if (child.min.z < parent.min.z || child.max.z > parent.max.z)
                 {
-                    direction.z = parent.min.z - child.min.z;
+                    direction.z = child.min.z < parent.min.z ? parent.min.z - child.min.z : parent.max.z - child.max.z;
                 }
 
                 child.center += direction;

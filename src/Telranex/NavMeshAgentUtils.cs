@@ -77,6 +77,8 @@ namespace Telranex
                     
                     curSpeed = Mathf.Clamp(newVelocity.magnitude, 0, distanceToTarget);
                     newVelocity = newVelocity.normalized * curSpeed;
+                    navAgent.velocity = newVelocity;
+                    curVelocity = newVelocity;
                     
                     return;
                 }
