@@ -102,7 +102,7 @@ public static class Program
             + $" | cursor {(Cursor.visible ? "visible" : "hidden")} {Cursor.lockState} | SfxVolume {sfx} dB | volume {AudioListener.volume}");
         Console.WriteLine($"  player {s.Player.transform.position} yaw {s.Player.transform.eulerAngles.y:0.0} pitch {s.Player.CameraPitch:0.0}"
             + $" | submarine {sub.Root.transform.position} yaw {sub.Root.transform.eulerAngles.y:0.0} depth {-sub.Root.transform.position.y + SubmarineModel.depthOffset:0.0}"
-            + $" | npc {s.Npc.transform.position} {(s.Npc.IsChasingPlayer ? "chasing" : "patrolling")}");
+            + $" | npc {s.Npc.transform.position} {(s.Npc.IsChasingPlayer ? "chasing" : "patrolling")} | main camera {Camera.main.transform.position}");
         Console.WriteLine($"  cabin: lamp {Names(s.Cabin.Lamp)} | wheel {s.Cabin.Wheel.localEulerAngles} handle {s.Cabin.Handle.localPosition.z:0.000}"
             + $" | engine volume {sub.Engine.volume:0.00} pitch {sub.Engine.pitch:0.00} | crash {(sub.Crash.isPlaying ? "playing" : "silent")} volume {sub.Crash.volume:0.00}"
             + $" | alert lamp {Names(s.Cabin.AlertLamp)} light {s.Cabin.AlertLight.intensity:0.0} sounds {s.Cabin.Alert.OneShotCount} | shake {s.Cabin.OverlayShake.Find("_Shake")?.localPosition}");
