@@ -200,7 +200,9 @@ public class SceneChanger : Singleton<SceneChanger>
             endCallback?.Invoke();
             return;
         }
-        changeActiveSceneCor = StartCoroutine(ChangingActiveScene(sceneId, async, loadSceneMode, endCallback));
+        // A switch that needs no loading ends, and clears the field, before StartCoroutine returns.
+        var changing = StartCoroutine(ChangingActiveScene(sceneId, async, loadSceneMode, endCallback));
+        changeActiveSceneCor = IsActiveSceneChanging ? changing : null;
     }
     /// <summary>
     /// timeScale is held at 0 for the switch and then set from StopTimeWhileOpen. IsInitialized and
@@ -221,8 +223,9 @@ public class SceneChanger : Singleton<SceneChanger>
             //Check if the scene is not loaded - then load it
             if(!allScenes.Find(x => x.Id == sceneId).IsLoaded || NeedToUnloadScenes(sceneId, loadSceneMode))
             {
-                sceneLoadingCor = StartCoroutine(LoadingScene(sceneId,async, loadSceneMode));
-                yield return sceneLoadingCor;
+                var loading = StartCoroutine(LoadingScene(sceneId,async, loadSceneMode));
+                sceneLoadingCor = IsSceneLoading ? loading : null;
+                yield return loading;
             }
             // The scene must be loaded before it can be made active, which is why the load
             // coroutine is awaited first.
@@ -252,7 +255,8 @@ public class SceneChanger : Singleton<SceneChanger>
             endCallback?.Invoke();
             return;
         }
-        sceneLoadingCor = StartCoroutine(LoadingScene(sceneId, async, loadSceneMode, endCallback));
+        var loading = StartCoroutine(LoadingScene(sceneId, async, loadSceneMode, endCallback));
+        sceneLoadingCor = IsSceneLoading ? loading : null;
     }
     /// <summary>
     /// Three cases. A loaded scene in Single mode first waits for every other scene to unload. A
