@@ -81,9 +81,14 @@ namespace UnityEngine
             if (quitRequested) IsPlaying = false;
         }
 
-        /// <summary>Forgets every object and scene and resets the engine's state, for a fresh start.</summary>
+        /// <summary>Drops every object (they then compare equal to null) and scene and resets the engine's state, for a fresh start.</summary>
         public static void Reset()
         {
+            foreach (var go in gameObjects)
+            {
+                go.destroyed = true;
+                go.components.ForEach(x => x.destroyed = true);
+            }
             gameObjects.Clear();
             behaviours.Clear();
             coroutines.Clear();
