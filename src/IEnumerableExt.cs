@@ -192,10 +192,10 @@ public static class IEnumerableExt
             return default;
         }
 
-        // Seeded with the first element whatever the predicate says; the check after the loop
-        // rejects it if it was never replaced by a passing item.
-        T result = collection.ElementAt(0);
-        float resultValue = selector(result);
+        T result = default;
+
+        // Starts at float.MinValue so the first accepted item always replaces the initial default.
+        float resultValue = Single.MinValue;
         foreach (var item in collection)
         {
             if (predicate == null || predicate(item))
