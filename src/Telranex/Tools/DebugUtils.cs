@@ -32,7 +32,7 @@ namespace Telranex.Tools
                     {
                         foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         {
-                            if (field.IsPublic ? field.IsNotSerialized : !field.IsDefined(typeof(SerializeField), true))
+                            if (field.IsPublic ? field.IsDefined(typeof(NonSerializedAttribute), false) : !field.IsDefined(typeof(SerializeField), true))
                             {
                                 continue;
                             }
