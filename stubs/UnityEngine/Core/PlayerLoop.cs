@@ -12,7 +12,9 @@ namespace UnityEngine
     public static class PlayerLoop
     {
         private static readonly List<GameObject> gameObjects = new List<GameObject>();
+        /// <summary>Every behaviour, kept sorted by DefaultExecutionOrder, then creation order.</summary>
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        private static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<(Object target, float time)> pendingDestroys = new List<(Object, float)>();
         private static readonly List<Action> nextFrame = new List<Action>();
@@ -141,14 +143,20 @@ namespace UnityEngine
 
         private static void AwakeAll(List<MonoBehaviour> list)
         {
-            foreach (var mb in list.OrderBy(x => Order(x.GetType())))
+            foreach (var mb in list)
             {
                 if (!mb.destroyed && mb.gameObject.activeInHierarchy) Activate(mb);
             }
         }
 
-        private static int Order(Type type) =>
-            type.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+        private static int Order(Type type)
+        {
+            if (!orders.TryGetValue(type, out int order))
+            {
+                order = orders[type] = type.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+            }
+            return order;
+        }
 
         private static void Activate(MonoBehaviour mb)
         {
@@ -177,7 +185,8 @@ namespace UnityEngine
         internal static void OnComponentAdded(Component component)
         {
             if (!(component is MonoBehaviour mb)) return;
-            behaviours.Add(mb);
+            int order = Order(mb.GetType());
+            behaviours.Insert(behaviours.FindLastIndex(x => Order(x.GetType()) <= order) + 1, mb);
             if (Live && mb.gameObject.activeInHierarchy) Activate(mb);
         }
 
@@ -201,10 +210,7 @@ namespace UnityEngine
             if (!Live) return;
             var after = ActiveBehaviours(root);
             foreach (var mb in before.Where(x => !after.Contains(x))) Deactivate(mb);
-            foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(false).OrderBy(x => Order(x.GetType())))
-            {
-                if (!before.Contains(mb)) Activate(mb);
-            }
+            foreach (var mb in behaviours.Where(x => after.Contains(x) && !before.Contains(x)).ToList()) Activate(mb);
         }
 
         internal static void OnEnabledChanged(Behaviour behaviour)
@@ -216,7 +222,7 @@ namespace UnityEngine
 
         private static void RunStarts()
         {
-            foreach (var mb in behaviours.Where(x => !x.started && x.awoken && x.isActiveAndEnabled).OrderBy(x => Order(x.GetType())).ToList())
+            foreach (var mb in behaviours.Where(x => !x.started && x.awoken && x.isActiveAndEnabled).ToList())
             {
                 if (mb.started || mb.destroyed || !mb.isActiveAndEnabled) continue;
                 mb.started = true;
@@ -226,7 +232,7 @@ namespace UnityEngine
 
         private static void Call(string message)
         {
-            foreach (var mb in behaviours.Where(x => x.started && Find(x.GetType(), message) != null).OrderBy(x => Order(x.GetType())).ToList())
+            foreach (var mb in behaviours.Where(x => x.started && Find(x.GetType(), message) != null).ToList())
             {
                 if (!mb.destroyed && mb.isActiveAndEnabled) Invoke(mb, message);
             }
