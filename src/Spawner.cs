@@ -422,6 +422,7 @@ public abstract class Spawner<TSpawner, TSpawnObjectData, TSpawnObject> : Single
         dataPool.Add(spawnObjectData);
         SpawnDatas.Remove(spawnObjectData);
         UnspawnObjectsInRange.Remove(spawnObjectData);
+        delayedGridRecalcDatas.Remove(spawnObjectData);
     }
 
     protected bool IsInPool(TSpawnObjectData spawnObjectData) => dataPool.Contains(spawnObjectData);

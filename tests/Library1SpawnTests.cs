@@ -101,6 +101,14 @@ public class Library1SpawnTests : EngineTest
         Assert.Same(far, field.Add("again", 90, 90));
         Frames(5);
         Assert.Equal(new[] { "unspawn edge", "unspawn near", "spawn far", "spawn again" }, field.log);
+
+        // Issue 8.1: a data pulled and pushed back before the next Update takes no cell and never spawns.
+        var gone = field.Add("gone", 92, 92);
+        field.Remove(gone);
+        Frames(5);
+        Assert.False(gone.IsObjectSpawned);
+        Assert.Single(field.SpawnedObjects);
+        Assert.Equal(4, field.log.Count);
     }
 
     [Fact]
