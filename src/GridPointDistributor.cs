@@ -267,9 +267,7 @@ public class GridPointDistributor
                 }
                 tempCells.RemoveAt(chosenPosIndex);
             }
-            curOccupancy = GetOccupancy(sourcePos[i0], detailLevel);
-            while (i0 < sourcePos.Count && Mathf.Approximately(GetOccupancy(sourcePos[i0], detailLevel), curOccupancy))
-                i0++;
+            i0 = i1;
             if (i0 < sourcePos.Count)
                 curOccupancy = GetOccupancy(sourcePos[i0], detailLevel);
         }

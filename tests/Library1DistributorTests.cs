@@ -75,6 +75,14 @@ public class Library1DistributorTests : EngineTest
         Assert.Equal(new[] { 4, 4, 0, 0 }, Counts(false));
         var withFake = Counts(true);
         Assert.True(withFake[1] > withFake[0], string.Join(",", withFake));
+
+        // Issue 8.2: with fake occupancy every free point still comes out before null.
+        for (int seed = 0; seed < 6; seed++)
+        {
+            var distributor = new GridPointDistributor();
+            distributor.Initialize(lopsided, 16, Map, new System.Random(seed), true);
+            Assert.Equal(16, Enumerable.Range(0, 17).Select(_ => distributor.GetPoint(null)).TakeWhile(p => p != null).Distinct().Count());
+        }
     }
 
     [Fact]
