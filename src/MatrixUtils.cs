@@ -59,11 +59,11 @@ public class MatrixUtils
         public MatrixIterator(Matrix<T> matrix)
         {
             this.enumerators = new List<IEnumerator<T>>(matrix.rows.Count);
-            foreach (IEnumerable<T> row in matrix.rows)
+            foreach (Row<T> row in matrix.rows)
             {
                 if (row != null)
                 {
-                    this.enumerators.Add(row.GetEnumerator());
+                    this.enumerators.Add(row.cells.GetEnumerator());
                 }
                 else Debug.LogError("Have null collection");
             }

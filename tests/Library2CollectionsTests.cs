@@ -104,6 +104,7 @@ public class Library2CollectionsTests : EngineTest
         Assert.Equal(7, matrix.rows[1].cells[0]);
         Assert.Equal(3, matrix[0, 2]);
         Assert.Equal(3, matrix.ColumnsCount);
+        Assert.NotNull(new MatrixUtils.MatrixIterator<int>(matrix));
 
         // 4 rows over x -4..4 and 2 columns over z -2..2.
         var grid = new WorldSpaceGrid<string>(4, 2, new Bounds(Vector3.zero, new Vector3(8, 0, 4)));
