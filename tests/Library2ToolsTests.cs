@@ -299,6 +299,8 @@ public class Library2ToolsTests : EngineTest
             var host = new GameObject("Host").AddComponent<InternetUtils>();
             PlayerLoop.Play();
             Assert.True(InternetUtils.CheckConnection());
+            Assert.InRange(InternetUtils.LastUnitySitePingTime, 0.2f, 5f);
+            Assert.InRange(InternetUtils.LastGoogleSitePingTime, 0.2f, 5f);
             Assert.True(CheckAsync(host));
             lock (seen)
             {
@@ -333,7 +335,7 @@ public class Library2ToolsTests : EngineTest
         return result.Value;
     }
 
-    /// <summary>Answers every request with an empty 200 and records its request line (method and URL).</summary>
+    /// <summary>Answers every request with an empty 200 after 0.2 s and records its request line (method and URL).</summary>
     private static void Serve(TcpListener server, List<string> seen)
     {
         while (true)
@@ -359,6 +361,7 @@ public class Library2ToolsTests : EngineTest
                 while (!string.IsNullOrEmpty(reader.ReadLine()))
                 {
                 }
+                System.Threading.Thread.Sleep(200);
                 stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
             }
         }

@@ -19,7 +19,8 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
+        private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
         internal static void BeginFrame(float unscaledDelta)
         {
