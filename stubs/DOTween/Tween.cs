@@ -93,16 +93,6 @@ namespace DG.Tweening
 
         public bool IsPlaying() => active && playing;
 
-        public void Play()
-        {
-            playing = active;
-        }
-
-        public void Pause()
-        {
-            playing = false;
-        }
-
         public void Restart(bool includeDelay = true)
         {
             if (!active)

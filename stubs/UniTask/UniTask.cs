@@ -46,25 +46,10 @@ namespace Cysharp.Threading.Tasks
             this.promise = promise;
         }
 
-        public static UniTask CompletedTask => default;
-
         /// <summary>Resumes the awaiting method on the next player-loop frame (works at time scale 0).</summary>
         public static YieldAwaitable Yield() => default;
 
         public Awaiter GetAwaiter() => new Awaiter(promise);
-
-        /// <summary>Runs the task without awaiting it; a failure is logged.</summary>
-        public void Forget()
-        {
-            var p = promise;
-            p?.OnCompleted(() =>
-            {
-                if (p.error != null)
-                {
-                    Debug.LogException(p.error);
-                }
-            });
-        }
 
         public readonly struct Awaiter : ICriticalNotifyCompletion
         {

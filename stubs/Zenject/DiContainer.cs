@@ -76,16 +76,6 @@ namespace Zenject
             queued.Add(instance);
         }
 
-        public T Resolve<T>()
-        {
-            return (T)Resolve(typeof(T), null, null);
-        }
-
-        public T ResolveId<T>(object id)
-        {
-            return (T)Resolve(typeof(T), id, null);
-        }
-
         private object Resolve(Type type, object id, string target)
         {
             Binding found = null;

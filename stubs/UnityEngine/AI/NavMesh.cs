@@ -22,8 +22,6 @@ namespace UnityEngine.AI
     public struct NavMeshQueryFilter
     {
         public int areaMask { get; set; }
-
-        public int agentTypeID { get; set; }
     }
 
     public static class NavMesh

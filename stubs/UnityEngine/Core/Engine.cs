@@ -53,14 +53,13 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
         private static Vector2 mouseDelta;
 
         /// <summary>Stand-in only: presses or releases a key; a press shows in GetKeyDown for one frame.</summary>
         public static void SetKey(KeyCode key, bool down)
         {
             if (down && held.Add(key)) pressed.Add(key);
-            if (!down && held.Remove(key)) released.Add(key);
+            if (!down) held.Remove(key);
         }
 
         /// <summary>Stand-in only: the mouse movement that "Mouse X" and "Mouse Y" report for the next frame.</summary>
@@ -68,7 +67,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => released.Contains(key);
 
         public static float GetAxis(string axisName)
         {
@@ -87,7 +85,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             pressed.Clear();
-            released.Clear();
             mouseDelta = Vector2.zero;
         }
 
@@ -115,7 +112,6 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => PlayerLoop.IsPlaying;
 
         public static event Action quitting;
 
@@ -165,17 +161,6 @@ namespace UnityEngine
                 }
             }
             return layers.TryGetValue(layerName, out var layer) ? layer : -1;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 

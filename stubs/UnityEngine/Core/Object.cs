@@ -47,8 +47,6 @@ namespace UnityEngine
         public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object =>
             FindAll<T>(findObjectsInactive == FindObjectsInactive.Include).ToArray();
 
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindAll<T>(false).ToArray();
-
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => FindAll<T>(includeInactive).ToArray();
 
         private static IEnumerable<T> FindAll<T>(bool includeInactive) where T : Object
@@ -100,7 +98,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public Scene scene => new Scene(transform.root.gameObject.sceneRecord);
         public string tag { get; set; } = "Untagged";
         public int layer
@@ -219,14 +216,10 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
-        public string tag { get => owner.tag; set => owner.tag = value; }
         public override string name { get => owner.name; set => owner.name = value; }
 
-        public bool CompareTag(string tag) => owner.CompareTag(tag);
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
@@ -257,18 +250,10 @@ namespace UnityEngine
         internal bool onEnableCalled;
 
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutine(routine);
-        public void StopAllCoroutines() => PlayerLoop.StopAllCoroutines(this);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            var instance = (T)Activator.CreateInstance(typeof(T));
-            SerializedDefaults.Fill(instance);
-            return instance;
-        }
     }
 
     /// <summary>

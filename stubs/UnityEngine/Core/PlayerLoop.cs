@@ -279,8 +279,6 @@ namespace UnityEngine
             coroutines.Remove(coroutine);
         }
 
-        internal static void StopAllCoroutines(MonoBehaviour owner) => coroutines.Where(x => x.owner == owner).ToList().ForEach(StopCoroutine);
-
         private static void StepCoroutines()
         {
             foreach (var c in coroutines.ToList())
@@ -308,7 +306,6 @@ namespace UnityEngine
             }
             var current = c.routine.Current;
             if (current is IEnumerator nested) current = StartCoroutine(c.owner, nested);
-            if (current is WaitForSeconds wait) c.resumeAt = Time.time + wait.seconds;
             c.waitingOn = current;
         }
     }
@@ -322,7 +319,6 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
         internal object waitingOn;
-        internal float resumeAt;
         internal int lastFrame = -1;
         internal bool done;
 
@@ -336,20 +332,12 @@ namespace UnityEngine
         {
             switch (waitingOn)
             {
-                case WaitForSeconds _: return Time.time >= resumeAt;
                 case WaitUntil until: return until.predicate();
                 case Coroutine nested: return nested.done;
                 case AsyncOperation operation: return operation.isDone;
                 default: return true;
             }
         }
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
     public sealed class WaitUntil
@@ -372,8 +360,6 @@ namespace UnityEngine
                 if (value) completed?.Invoke(this);
             }
         }
-
-        public float progress => finished ? 1f : 0f;
 
         public event Action<AsyncOperation> completed;
     }

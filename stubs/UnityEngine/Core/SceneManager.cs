@@ -9,8 +9,6 @@ namespace UnityEngine.SceneManagement
 
     internal class SceneRecord
     {
-        private static int nextHandle;
-        public readonly int handle = ++nextHandle;
         public string name;
         public int buildIndex = -1;
         public bool isLoaded = true;
@@ -24,8 +22,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => record?.name;
         public bool isLoaded => record != null && record.isLoaded;
-        public int buildIndex => record?.buildIndex ?? -1;
-        public int handle => record?.handle ?? 0;
 
         public bool IsValid() => isLoaded;
 
@@ -34,11 +30,6 @@ namespace UnityEngine.SceneManagement
             var self = record;
             return PlayerLoop.AllGameObjects(true).Where(x => x.transform.parent == null && x.sceneRecord == self).ToArray();
         }
-
-        public static bool operator ==(Scene a, Scene b) => a.record == b.record;
-        public static bool operator !=(Scene a, Scene b) => a.record != b.record;
-        public override bool Equals(object other) => other is Scene s && s.record == record;
-        public override int GetHashCode() => handle;
     }
 
     public static class SceneManager
@@ -82,8 +73,6 @@ namespace UnityEngine.SceneManagement
             active = scene.record;
             return true;
         }
-
-        public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
 
         public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(x => x.name == name));
 

@@ -11,10 +11,6 @@ namespace UnityEngine
         public float inTangent;
         public float outTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-        {
-        }
-
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time;
@@ -48,8 +44,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => list.Count;
-
         /// <summary>Inserts in time order; returns the index, or -1 if a key already has that time.</summary>
         public int AddKey(Keyframe key)
         {
@@ -65,8 +59,6 @@ namespace UnityEngine
             list.Insert(i, key);
             return i;
         }
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 
         /// <summary>
         /// Cubic Hermite between the neighbouring keys using their out/in tangents; holds the

@@ -45,39 +45,6 @@ namespace UnityEngine
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
 
-        /// <summary>The point itself if inside, else the nearest point on the box.</summary>
-        public Vector3 ClosestPoint(Vector3 point) => Vector3.Max(min, Vector3.Min(max, point));
-
-        public bool Intersects(Bounds other)
-        {
-            Vector3 a0 = min, a1 = max, b0 = other.min, b1 = other.max;
-            return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
-        }
-
-        public void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
-        /// <summary>Grows the size (not the extents) by amount on every axis.</summary>
-        public void Expand(float amount)
-        {
-            extents += new Vector3(amount, amount, amount) * 0.5f;
-        }
-
-        public void Expand(Vector3 amount)
-        {
-            extents += amount * 0.5f;
-        }
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
         /// <summary>
         /// Slab test. distance is where the ray enters the box; it is negative when the ray
         /// starts inside (the entry point lies behind the origin).
@@ -130,7 +97,5 @@ namespace UnityEngine
             get => dir;
             set => dir = value.normalized;
         }
-
-        public Vector3 GetPoint(float distance) => origin + dir * distance;
     }
 }

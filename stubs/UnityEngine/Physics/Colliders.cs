@@ -17,15 +17,6 @@ namespace UnityEngine
         /// <summary>The Rigidbody on this object or a parent; a CharacterController moves on its own, so it has none.</summary>
         public Rigidbody attachedRigidbody => this is CharacterController ? null : GetComponentInParent<Rigidbody>();
 
-        public Bounds bounds
-        {
-            get
-            {
-                GetBox(out var min, out var max);
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
-
         /// <summary>Local centre and size of the shape's box.</summary>
         internal virtual void LocalBox(out Vector3 center, out Vector3 size)
         {
@@ -55,37 +46,6 @@ namespace UnityEngine
         {
             c = center;
             s = size;
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        internal override void GetBox(out Vector3 min, out Vector3 max)
-        {
-            var s = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            var c = transform.TransformPoint(center);
-            min = c - Vector3.one * r;
-            max = c + Vector3.one * r;
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        /// <summary>Axis of the capsule: 0 = x, 1 = y, 2 = z.</summary>
-        public int direction { get; set; } = 1;
-
-        internal override void LocalBox(out Vector3 c, out Vector3 s)
-        {
-            c = center;
-            s = Vector3.one * (2f * radius);
-            s[direction] = Math.Max(height, 2f * radius);
         }
     }
 

@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; internal set; }
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
         public ContactPoint[] contacts { get; internal set; }
         public int contactCount => contacts.Length;
         public ContactPoint GetContact(int index) => contacts[index];

@@ -72,7 +72,6 @@ namespace UnityEngine
 
         public void Sleep() => sleeping = true;
         public void WakeUp() => sleeping = false;
-        public bool IsSleeping() => sleeping;
 
         Vector3 Change(Vector3 f, ForceMode mode)
         {

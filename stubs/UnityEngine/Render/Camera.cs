@@ -29,10 +29,6 @@ namespace UnityEngine
         /// <summary>Vertical field of view in degrees.</summary>
         public float fieldOfView { get; set; } = 60f;
 
-        public float nearClipPlane { get; set; } = 0.3f;
-
-        public float farClipPlane { get; set; } = 1000f;
-
         public float aspect => (float)Screen.width / Screen.height;
 
         /// <summary>
@@ -71,8 +67,6 @@ namespace UnityEngine
         public float intensity { get; set; } = 1f;
 
         public float range { get; set; } = 10f;
-
-        public Color color { get; set; } = Color.white;
     }
 
     public class Terrain : Behaviour

@@ -59,8 +59,6 @@ namespace UnityEngine
             colors.CopyTo(pixels, 0);
         }
 
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-
         public void Apply()
         {
         }

@@ -74,24 +74,8 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
+    // Imported by UISingleton and DG_Attach, which call nothing in it; a namespace needs a type to exist.
     public delegate void UnityAction();
-
-    public class UnityEvent
-    {
-        private readonly List<UnityAction> listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) => listeners.Add(call);
-
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-
-        public void Invoke()
-        {
-            foreach (var listener in listeners.ToArray())
-            {
-                listener();
-            }
-        }
-    }
 }
 
 namespace TMPro
