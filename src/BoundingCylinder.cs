@@ -64,8 +64,9 @@ public struct BoundingCylinder
         distance = float.MaxValue;
         bool result = false;
         
-        // Both roots are checked, so the nearer one within the height range is returned.
-        if (h1 >= bottomZ && h1 <= bottomZ + height)
+        // Both roots are checked, so the nearer one ahead of the origin and within the height
+        // range is returned.
+        if (t1 >= 0 && h1 >= bottomZ && h1 <= bottomZ + height)
         {
             if (t1 < distance)
             {
@@ -73,7 +74,7 @@ public struct BoundingCylinder
                 result = true;
             }
         }
-        if (h2 >= bottomZ && h2 <= bottomZ + height)
+        if (t2 >= 0 && h2 >= bottomZ && h2 <= bottomZ + height)
         {
             if (t2 < distance)
             {

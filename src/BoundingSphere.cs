@@ -39,10 +39,13 @@ public struct BoundingSphere
             float solution1 = (-b + Mathf.Sqrt(discriminant)) / (2*c);
             float solution2 = (-b - Mathf.Sqrt(discriminant)) / (2*c);
 
-            // The smaller root can be negative when the origin is inside or the sphere lies behind
-            // the ray, and it is still reported as a hit.
+            // The smaller root is negative when the origin is inside, so the larger one is the hit;
+            // both are negative when the sphere lies behind the ray.
             distance = Mathf.Min(solution1, solution2);
-            return true;
+            if (distance < 0)
+                distance = Mathf.Max(solution1, solution2);
+            if (distance >= 0)
+                return true;
         }
 
         distance = 0;

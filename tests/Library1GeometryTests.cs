@@ -120,6 +120,10 @@ public class Library1GeometryTests : EngineTest
         Assert.True(sphere.IntersectRay(new Ray(new Vector3(-5, 0, 0), Vector3.right), out float sphereDistance));
         Assert.Equal(3f, sphereDistance, 3);
         Assert.False(sphere.IntersectRay(new Ray(new Vector3(-5, 3, 0), Vector3.right), out _));
+        // Issue 12.26: from inside the exit is hit; a sphere behind the origin is not.
+        Assert.True(sphere.IntersectRay(new Ray(Vector3.zero, Vector3.right), out sphereDistance));
+        Assert.Equal(2f, sphereDistance, 3);
+        Assert.False(sphere.IntersectRay(new Ray(new Vector3(5, 0, 0), Vector3.right), out _));
     }
 
     [Fact]
@@ -138,6 +142,7 @@ public class Library1GeometryTests : EngineTest
         Assert.Equal(8f, distance, 3);
         Assert.False(cylinder.IntersectRay(new Ray(new Vector3(-10, 8, 0), Vector3.right), out _));
         Assert.False(cylinder.IntersectRay(new Ray(new Vector3(-10, 5, 3), Vector3.right), out _));
+        Assert.False(cylinder.IntersectRay(new Ray(new Vector3(-10, 5, 0), Vector3.left), out _));
     }
 
     [Fact]
