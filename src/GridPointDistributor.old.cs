@@ -87,9 +87,9 @@ public class GridPointDistributor_Old
     // Эта функция вычисляет индекс ячейки на которую указывает точка x, z. Эти координаты идут в общей системе координат
     private (int, int) GetCellIndices(float x, float z)
     {
-        // No clamp here: x at or beyond the max edge gives gridSize and indexes outside map.
-        int cellIndexX = Mathf.FloorToInt(Mathf.InverseLerp(mapBounds.min.x, mapBounds.max.x, x) * gridSize);
-        int cellIndexZ = Mathf.FloorToInt(Mathf.InverseLerp(mapBounds.min.z, mapBounds.max.z, z) * gridSize);
+        // A point on the max edge belongs to the last cell.
+        int cellIndexX = Mathf.Min(Mathf.FloorToInt(Mathf.InverseLerp(mapBounds.min.x, mapBounds.max.x, x) * gridSize), gridSize - 1);
+        int cellIndexZ = Mathf.Min(Mathf.FloorToInt(Mathf.InverseLerp(mapBounds.min.z, mapBounds.max.z, z) * gridSize), gridSize - 1);
         return (cellIndexX, cellIndexZ);
     }
 
@@ -106,44 +106,48 @@ public class GridPointDistributor_Old
     // непосредственно выбирающую ячейку с наименьшим шансом занятости
     public IEnumerable<IDistributablePoint> GetPoints(int pointsCount, float randomPointChance, Predicate<IDistributablePoint> predicate)
     {
-        for (int i = 0; i < pointsCount; i++)
+        try
         {
-            if (UnityEngine.Random.value < randomPointChance)
+            for (int i = 0; i < pointsCount; i++)
             {
-                yield return GetRandomPoint(predicate);
-                continue;
-            }
-            Cell cell = FindMostFreeCell(predicate);
-            if (cell == null)
-                break;
-            var suitablePoints = cellToSuitablePoints[cell];
-            // The per-cell list is computed only the first time the cell is picked in this
-            // enumeration and reused after that; it is cleared when the enumeration ends.
-            if (cellToSuitablePoints[cell].Count == 0)
-            {
-                CalculateSuitablePoints(ref suitablePoints, cell, predicate);
-            }
-            int randomSuitablePointIndex = UnityEngine.Random.Range(0, suitablePoints.Count);
-            var point = suitablePoints[randomSuitablePointIndex];
+                if (UnityEngine.Random.value < randomPointChance)
+                {
+                    var randomPoint = GetRandomPoint(predicate);
+                    // Taken from its cell's list too, so the list keeps only free points.
+                    if (randomPoint != null)
+                        cellToSuitablePoints[PointToCell(randomPoint)].Remove(randomPoint);
+                    yield return randomPoint;
+                    continue;
+                }
+                Cell cell = FindMostFreeCell(predicate);
+                if (cell == null)
+                    break;
+                var suitablePoints = cellToSuitablePoints[cell];
+                // The per-cell list is computed only the first time the cell is picked in this
+                // enumeration and reused after that, less the points handed out; it is cleared
+                // when the enumeration ends or is stopped.
+                if (cellToSuitablePoints[cell].Count == 0)
+                {
+                    CalculateSuitablePoints(ref suitablePoints, cell, predicate);
+                }
+                int randomSuitablePointIndex = UnityEngine.Random.Range(0, suitablePoints.Count);
+                var point = suitablePoints[randomSuitablePointIndex];
+                suitablePoints.RemoveAt(randomSuitablePointIndex);
 
-            //HashSet.First()
-            foreach (var p in cell.FreePoints)
-            {
-                point = p;
-                break;
+                if (cell.FreePoints.Remove(point))
+                {
+                    cell.busyPointsCount++;
+                }
+                yield return point;
             }
-
-            if (cell.FreePoints.Remove(point))
-            {
-                cell.busyPointsCount++;
-            }
-            yield return point;
         }
-
-        // Сбрасываем ячейки для следующего использования
-        for (int i = 0; i < gridSize; i++)
-            for (int j = 0; j < gridSize; j++)
-                cellToSuitablePoints[map[i, j]].Clear();
+        finally
+        {
+            // Сбрасываем ячейки для следующего использования
+            for (int i = 0; i < gridSize; i++)
+                for (int j = 0; j < gridSize; j++)
+                    cellToSuitablePoints[map[i, j]].Clear();
+        }
     }
 
     // Выдаёт одну точку в зависимости от нескольких факторов. Также учитывает шанс получения случайной точки из карты.
@@ -172,6 +176,7 @@ public class GridPointDistributor_Old
     }
 
     // Выдаёт случайную точку из всех точек, подходящую под условие
+    // Only a free point is taken, and it is occupied like any other handed-out point.
     private IDistributablePoint GetRandomPoint(Predicate<IDistributablePoint> predicate)
     {
         IDistributablePoint point = null;
@@ -182,7 +187,7 @@ public class GridPointDistributor_Old
         {
             int randomIndex = UnityEngine.Random.Range(0, points.Count);
             var randomPoint = points[randomIndex];
-            if (predicate is null || predicate(randomPoint))
+            if ((predicate is null || predicate(randomPoint)) && OccupyPoint(randomPoint))
             {
                 point = randomPoint;
                 break;

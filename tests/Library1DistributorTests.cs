@@ -104,10 +104,20 @@ public class Library1DistributorTests : EngineTest
         Assert.True(grid.FreePoint(points[7]));
         Assert.Same(points[7], grid.GetPoint(0, p => p.Position.x > 4));
         Assert.Null(grid.GetPoint(0, p => p.Position.x > 4));
-        var random = grid.GetPoint(1, p => p.Position.x < 4);
-        Assert.True(random.Position.x < 4);
-        Assert.True(grid.OccupyPoint(points[0]));
+        // A random point is a free one, and it is occupied too.
+        Assert.Same(points[0], grid.GetPoint(1, p => p.Position.x < 4));
         Assert.False(grid.OccupyPoint(points[0]));
+        Assert.True(grid.FreePoint(points[0]));
+        Assert.True(grid.OccupyPoint(points[0]));
+
+        // Issues 12.3 and 12.20: a point on the map's max edge is in the last cell, and GetPoints
+        // keeps to the predicate within a cell.
+        var few = Pairs((0, 0));
+        few.Add(new Spot(8, 8));
+        var other = new GridPointDistributor_Old();
+        other.Initialize(few, 4, Map);
+        Assert.Same(few[1], Assert.Single(other.GetPoints(1, 0, p => p.Position.x > 1 && p.Position.x < 8)));
+        Assert.Same(few[2], other.GetPoint(0, p => p.Position.x == 8));
     }
 
     [Fact]
