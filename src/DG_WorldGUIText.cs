@@ -14,6 +14,7 @@ public class DG_WorldGUIText : MonoBehaviour
     [SerializeField] private Color backgroundColor = Color.white;
     [SerializeField] private Vector3 worldOffset = Vector3.zero;
     [SerializeField] private Vector2 screenOffset = Vector2.zero;
+    private Texture2D backgroundTexture;
 
     private void OnGUI()
     {
@@ -22,8 +23,8 @@ public class DG_WorldGUIText : MonoBehaviour
 
     public void Draw()
     {
-        // When onlyInEditor is true, this method never draws.
-        if (onlyInEditor) return;
+        // When onlyInEditor is true, this method draws only in the editor.
+        if (onlyInEditor && !Application.isEditor) return;
         if (!Camera.main) return;
         // Compares squared distances to avoid a square root. A showDistance of 30 hides the label
         // at 30 units or more.
@@ -41,8 +42,10 @@ public class DG_WorldGUIText : MonoBehaviour
         point.x -= size.x / 2;
         var rect = new Rect(point, size);
 
-        // A new 2x2 texture is created on every draw call.
-        style.normal.background = MakeTex(2, 2, backgroundColor);
+        // A new 2x2 texture is created on every draw call, and the previous one is destroyed.
+        Destroy(backgroundTexture);
+        backgroundTexture = MakeTex(2, 2, backgroundColor);
+        style.normal.background = backgroundTexture;
         style.normal.textColor = textColor;
 
         GUI.Box(rect, content, style);

@@ -29,17 +29,20 @@ public class DOTweenAnimationPlayer : MonoBehaviour
 
     void Update()
     {
-        if (sequence != null)
+        if (sequence != null && isPlaying && sequence.IsPlaying() == false)
         {
-            // Restarts the sequence once it stops playing, which also undoes a pause when looping.
-            if (loop && sequence.IsPlaying() == false)
+            // Restarts the sequence once it stops playing, which also undoes a pause when looping,
+            // until Stop; a single run that has finished can be played again.
+            if (loop)
                 sequence.Restart(true);
+            else
+                isPlaying = false;
         }
     }
 
     public void Play()
     {
-        // isPlaying is never set in this class, so this guard depends on outside code.
+        // Set below and cleared by Stop, so a second Play leaves the running sequence alone.
         if (isPlaying)
         {
             return;
@@ -61,6 +64,7 @@ public class DOTweenAnimationPlayer : MonoBehaviour
             // Kept alive after completion so Restart and Rewind can reuse it; OnDestroy kills it.
             sequence.SetAutoKill(false);
             sequence.Restart(true);
+            isPlaying = true;
         }
     }
 
@@ -70,6 +74,7 @@ public class DOTweenAnimationPlayer : MonoBehaviour
         {
             sequence.Rewind(true);
         }
+        isPlaying = false;
     }
 
     void OnDestroy()

@@ -157,6 +157,8 @@ public class Dropping {
             rigidbody.interpolation = RigidbodyInterpolation.None;
         }
         time         = 0;
+        // The disabled collider reports no more exits, so the next throw starts untouched.
+        curCollisionsCount = 0;
         curState        = State.Setuped;
         var copyDropEndCallback = dropEndCallback;
         dropEndCallback = null;

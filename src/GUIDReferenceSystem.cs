@@ -29,11 +29,12 @@ public class GUIDReferenceSystem
         
     }
     /// <summary>
-    /// Registering the same GUID again replaces the earlier tag.
+    /// Registering the same GUID again replaces the earlier tag and drops its cached component.
     /// </summary>
     public void RegisterReferenceTag(GUIDReferenceTag tag)
     {
         GUIDToTag[tag.GUID] = tag;
+        cachedComponents.Remove(tag.GUID);
     }
     /// <summary>
     /// Draws again until the GUID is unused, so it never matches a registered tag.

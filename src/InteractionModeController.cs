@@ -125,9 +125,8 @@ public class InteractionModeController : MonoBehaviour
         if (other.TryGetComponent(out InteractionSpotTag target) && nearbyInteractionSpotColliders.Add(other))
         {
             playerModel.AddInteractionSpot(target.InteractionMode);
-            // Keyed by mode, so two nearby triggers with the same mode but different colliders
-            // make Add throw.
-            interactionSpotToCollider.Add(target.InteractionMode, other);
+            // Keyed by mode, so of two nearby triggers with the same mode the later one is kept.
+            interactionSpotToCollider[target.InteractionMode] = other;
         }
     }
 

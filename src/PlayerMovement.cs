@@ -304,6 +304,8 @@ public class PlayerMovement : MonoBehaviour, IInteractionSpot
         // Only the yaw of the target rotation is kept, so the body stays upright.
         rotation = Quaternion.Euler(0f, rotation.eulerAngles.y, 0f);
         charController.transform.rotation = rotation;
+        // Hands the new pose to the controller before its next Move.
+        Physics.SyncTransforms();
 
         ResetVerticalRotation();
     }

@@ -10,9 +10,9 @@ public class ProjectInstaller : MonoInstaller
     public override void InstallBindings()
     {
         // All UI behaviours are queued, including those on inactive children, because
-        // GetComponentsInChildren returns components on inactive children too.
+        // GetComponentsInChildren(true) returns components on inactive children too.
         var uiGameObject = FindFirstObjectByType<UIInitializer>().gameObject;
-        foreach(var mono in uiGameObject.GetComponentsInChildren<MonoBehaviour>())
+        foreach(var mono in uiGameObject.GetComponentsInChildren<MonoBehaviour>(true))
         {
             Container.QueueForInject(mono);
         }

@@ -102,6 +102,7 @@ public class SceneChanger : Singleton<SceneChanger>
     public  bool              IsInitialized            { get; private set; }
     public  bool              IsSceneLoading           { get; private set; }
     public  bool              IsSceneUnloading         { get; private set; }
+    private int unloadingScenesCount;
     public  bool              IsActiveSceneChanging    { get; private set; }
     /// <summary>
     /// Builds a fresh filtered list on every read.
@@ -305,6 +306,8 @@ public class SceneChanger : Singleton<SceneChanger>
             else
             {
                 SceneManager.LoadScene(sceneToLoad.Name, loadSceneMode);
+                // A synchronous load completes on the next frame.
+                yield return new WaitUntil(() => SceneManager.GetSceneByName(sceneToLoad.Name).isLoaded);
             }
             // Refetched because a fresh load yields a new Scene handle.
             sceneToLoad.scene = SceneManager.GetSceneByName(sceneToLoad.Name);
@@ -354,6 +357,7 @@ public class SceneChanger : Singleton<SceneChanger>
             endCallback?.Invoke();
             yield break;
         }
+        unloadingScenesCount++;
         IsSceneUnloading = true;
         changeUnloadingStateEvent?.Invoke();
         if(async)
@@ -365,7 +369,8 @@ public class SceneChanger : Singleton<SceneChanger>
         {
             SceneManager.UnloadScene(sceneToUnload.scene);
         }
-        IsSceneUnloading = false;
+        // Stays set while another unload started at the same time is still running.
+        IsSceneUnloading = --unloadingScenesCount > 0;
         changeUnloadingStateEvent?.Invoke();
         sceneUnloadedEvent?.Invoke(sceneId);
         endCallback?.Invoke();

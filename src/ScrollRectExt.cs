@@ -21,10 +21,10 @@ public static class ScrollRectExt
             float halfViewPortWidth = scrollRect.viewport.rect.width / 2;
             float maxWidth = scrollRect.content.rect.width - halfViewPortWidth;
             
-            // Maps the element position between half a viewport from each end to 0..1 and then
-            // inverts it; e.g. viewport 200 and content 1000 give range 100..900, so x = 500 gives
+            // Maps the element position between half a viewport from each end to 0..1, with 0 at
+            // the left; e.g. viewport 200 and content 1000 give range 100..900, so x = 500 gives
             // 0.5.
-            scrollRect.horizontalNormalizedPosition = 1 - Mathf.InverseLerp(halfViewPortWidth, maxWidth, elementPosition.x);    
+            scrollRect.horizontalNormalizedPosition = Mathf.InverseLerp(halfViewPortWidth, maxWidth, elementPosition.x);    
         }
         
         if (scrollRect.content.sizeDelta.y > 0)
@@ -32,6 +32,7 @@ public static class ScrollRectExt
             float halfViewPortWidth = scrollRect.viewport.rect.height / 2;
             float maxWidth = scrollRect.content.rect.height - halfViewPortWidth;
             
+            // Inverted, since content grows down from the top and 1 is the top.
             scrollRect.verticalNormalizedPosition = 1 - Mathf.InverseLerp(halfViewPortWidth, maxWidth, elementPosition.y);
         }
     }

@@ -15,7 +15,7 @@ public class SelfDestroy : MonoBehaviour
     /// </summary>
     void Start()
     {
-        if(destroyTime == DestroyTime.Everyting || destroyTime == DestroyTime.OnBuildPlay)
+        if(destroyTime == DestroyTime.Everyting || destroyTime == (Application.isEditor ? DestroyTime.OnEditorPlay : DestroyTime.OnBuildPlay))
         {
             Destroy(gameObject);
         }

@@ -61,6 +61,12 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
 
     private void OnDestroy()
     {
+        // The registered instance going away lets a later object of T become the singleton.
+        if ((UnityEngine.Object)Singleton<T>.instance == (UnityEngine.Object)this)
+        {
+            Singleton<T>.instance = null;
+            Singleton<T>.IsSingletonInitialized = false;
+        }
         OnSingletonDestroy();
     }
 

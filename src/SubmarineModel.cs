@@ -28,6 +28,7 @@ public class SubmarineModel
         set
         {
             depth = value;
+            DepthChanged?.Invoke(this, EventArgs.Empty);
         }
     }
     public float VerticalMoveInput { get; set; }

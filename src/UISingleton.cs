@@ -57,6 +57,12 @@ public abstract class UISingleton<T>
 
     private void OnDestroy()
     {
+        // The registered instance going away lets a later object of T become the singleton.
+        if (instance == this)
+        {
+            instance = null;
+            IsSingletonInitialized = false;
+        }
         OnSingletonDestroy();
     }
 

@@ -57,6 +57,11 @@ public class GameRuleTests : EngineTest
         Assert.Equal(2, restored);
         // Callers pass the negated y, so y = -10 is depth 1310.
         Assert.Equal(1310f, model.GetDepthByYPosition(10f));
+        // Issue 12.11: setting the depth tells its listeners.
+        int depths = 0;
+        model.DepthChanged += (_, _) => depths++;
+        model.Depth = 1320f;
+        Assert.Equal(1, depths);
     }
 
     [Fact]
@@ -82,6 +87,31 @@ public class GameRuleTests : EngineTest
         model.CurInteractionMode = Mode.Person;
         model.CurInteractionMode = Mode.Person;
         Assert.Equal(2, modes);
+    }
+
+    private class Listener : MonoBehaviour
+    {
+        public PlayerModel model;
+
+        [Zenject.Inject]
+        public void Construct(PlayerModel playerModel) => model = playerModel;
+    }
+
+    [Fact]
+    public void ProjectInstaller_QueuesHiddenUiOutsideTheContextsScene()
+    {
+        // Issue 12.8: the scene pass does not reach this UI, so only the installer's queue injects it.
+        var ui = new GameObject("UI");
+        ui.AddComponent<UIInitializer>();
+        var hidden = Child(ui, "Hidden");
+        hidden.SetActive(false);
+        var listener = hidden.AddComponent<Listener>();
+        var root = new GameObject("Root").AddComponent<RootModel>();
+        var context = new GameObject("Context");
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(context, UnityEngine.SceneManagement.SceneManager.CreateScene("Context"));
+        context.AddComponent<Zenject.SceneContext>().Installers.Add(context.AddComponent<ProjectInstaller>());
+        PlayerLoop.Play();
+        Assert.Same(root.playerModel, listener.model);
     }
 
     [Fact]
@@ -153,6 +183,11 @@ public class GameRuleTests : EngineTest
         submarineModel.TakeDamage(100f, true);
         PressF();
         Assert.Equal(Mode.Person, playerModel.CurInteractionMode);
+
+        // Issue 12.5: a second trigger of a station already near is kept instead of throwing.
+        PlayerLoop.SendMessage(player, "OnTriggerEnter", seat);
+        PlayerLoop.SendMessage(player, "OnTriggerEnter", Station(Mode.Submarine, new Vector3(-4f, 0f, 9f)));
+        Assert.Equal(Mode.Submarine, controller.FindClosestInteractionSpot(new Vector3(-4f, 0f, 9f)));
         IInteractionSpot.Collection.Clear();
     }
 

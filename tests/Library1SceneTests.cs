@@ -198,6 +198,17 @@ public class Library1SceneTests : EngineTest, IDisposable
         Assert.Same(first, Lazy.Instance);
         Assert.Same(firstUi, LazyUi.Instance);
         Assert.Equal((2, 1, 1), (raised, first.inits, firstUi.inits));
+
+        // Issues 12.18 and 12.22: once the instance is destroyed, a new object becomes the singleton.
+        UnityEngine.Object.Destroy(first.gameObject);
+        UnityEngine.Object.Destroy(firstUi.gameObject);
+        Frames(1);
+        var next = new GameObject("next").AddComponent<Lazy>();
+        var nextUi = new GameObject("nextUi").AddComponent<LazyUi>();
+        Frames(1);
+        Assert.True(next != null && nextUi != null);
+        Assert.Same(next, Lazy.Instance);
+        Assert.Same(nextUi, LazyUi.Instance);
         Lazy.Initialized -= count;
         LazyUi.Initialized -= count;
     }
@@ -235,6 +246,7 @@ public class Library1SceneTests : EngineTest, IDisposable
         Assert.Same(b.gameObject, system.GetObject(idB));
         Assert.Same(marker, system.GetComponent<GUIDReferenceCategoryTag>(idB));
         Assert.Same(marker, system.GetComponent<GUIDReferenceCategoryTag>(idB));
+        Assert.Same(a, system.GetComponent<GUIDReferenceTag>(idA));
         var unknown = Guid.NewGuid();
         Assert.Null(system.GetObject(unknown));
         Assert.Null(system.GetComponent<GUIDReferenceCategoryTag>(unknown));
@@ -246,5 +258,7 @@ public class Library1SceneTests : EngineTest, IDisposable
         replacement.GUID = idA;
         system.RegisterReferenceTag(replacement);
         Assert.Same(replacement.gameObject, system.GetObject(idA));
+        // Issue 12.2: the cached component of the replaced tag is not handed out again.
+        Assert.Same(replacement, system.GetComponent<GUIDReferenceTag>(idA));
     }
 }

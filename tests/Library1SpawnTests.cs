@@ -192,5 +192,17 @@ public class Library1SpawnTests : EngineTest
         Assert.Null(lostResult);
         Fly(30, lost);
         Assert.False(lostResult);
+
+        // Issue 12.30: a throw that timed out while touching the floor leaves no contact behind,
+        // so a hop after it comes back down instead of settling at its top, near 1.77.
+        var stuck = Thrown("stuck", new Vector3(-8, 0.5f, 5), -9.8f, out var stuckBody);
+        bool? held = null, hopped = null;
+        stuck.Start(Vector3.zero, ok => held = ok);
+        Fly(260, stuck);
+        Assert.False(held);
+        stuck.Start(Vector3.up * 5, ok => hopped = ok);
+        Fly(150, stuck);
+        Assert.True(hopped);
+        Assert.InRange(stuckBody.transform.position.y, 1f, 1.5f);
     }
 }

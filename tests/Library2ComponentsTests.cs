@@ -162,13 +162,14 @@ public class Library2ComponentsTests : EngineTest
         scroll.CenterPosition(new Vector2(-500, 30));
         Assert.Equal(0.5f, scroll.horizontalNormalizedPosition, 4);
         Assert.Equal(0.3f, scroll.verticalNormalizedPosition);
+        // Issue 12.9: 0 is the left edge, so an element near the left start scrolls left.
         scroll.CenterPosition(new Vector2(300, 0));
-        Assert.Equal(0.75f, scroll.horizontalNormalizedPosition, 4);
+        Assert.Equal(0.25f, scroll.horizontalNormalizedPosition, 4);
         scroll.content.sizeDelta = new Vector2(1000, 600);
         var element = (RectTransform)new GameObject("Element", typeof(RectTransform)).transform;
         element.anchoredPosition = new Vector2(-900, -300);
         scroll.CenterPosition(element);
-        Assert.Equal(0f, scroll.horizontalNormalizedPosition, 4);
+        Assert.Equal(1f, scroll.horizontalNormalizedPosition, 4);
         Assert.Equal(0.5f, scroll.verticalNormalizedPosition, 4);
 
         element.position = new Vector3(100, 100, 0);
@@ -332,7 +333,7 @@ public class Library2ComponentsTests : EngineTest
         // Done at 1 s, then restarted from the start.
         Frames(30);
         Assert.InRange(door.transform.localPosition.z, 0.1f, 0.3f);
-        MainScene.Set(player, "loop", false);
+        // Issue 12.27: Stop holds a looping animation at its start.
         player.Stop();
         Assert.Equal(0f, door.transform.localPosition.z);
         Frames(5);

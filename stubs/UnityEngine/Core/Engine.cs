@@ -113,6 +113,9 @@ namespace UnityEngine
     {
         public static int targetFrameRate { get; set; } = -1;
 
+        /// <summary>Stand-in: this host plays like a build, never inside the editor.</summary>
+        public static bool isEditor => false;
+
         public static event Action quitting;
 
         /// <summary>Raises quitting; play ends after the current frame.</summary>
