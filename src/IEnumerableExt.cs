@@ -159,10 +159,10 @@ public static class IEnumerableExt
         }
 
         // When no item passed, result is still default, so the predicate is checked again before
-        // returning it.
+        // returning it; a null result passed nothing and is not handed to the predicate.
         if (predicate != null)
         {
-            if (predicate(result))
+            if (result != null && predicate(result))
                 return result;
 
             return default;
@@ -212,7 +212,7 @@ public static class IEnumerableExt
         
         if (predicate != null)
         {
-            if (predicate(result))
+            if (result != null && predicate(result))
                 return result;
 
             return default;

@@ -43,7 +43,9 @@ public class Library2CollectionsTests : EngineTest
         Assert.Equal("ccc", IEnumerableExt.Max(words, x => x.Length, x => x.Length < 4));
         // A rejected first item with the largest value must not hide the passing ones.
         Assert.Equal("bb", IEnumerableExt.Max(new[] { "dddd", "a", "bb" }, x => x.Length, x => x.Length < 4));
-        Assert.Null(IEnumerableExt.Min(words, x => x.Length, x => x?.Length > 9));
+        // Issue 12.21: with no item passing, the predicate is never handed a null.
+        Assert.Null(IEnumerableExt.Min(words, x => x.Length, x => x.Length > 9));
+        Assert.Null(IEnumerableExt.Max(words, x => x.Length, x => x.Length > 9));
         Assert.Null(IEnumerableExt.Max(new[] { "a" }, x => 1, x => false));
 
         var list = Enumerable.Range(0, 10).ToList();
