@@ -20,6 +20,11 @@ public class Library1DistributorTests : EngineTest
         public override Vector3 Position => transform.position;
     }
 
+    private class Neighbours : RelativeSpawnDistributor
+    {
+        public Dictionary<ISpawnPoint, float> Of(ISpawnPoint point) => spawnPointToComputePoints[point].ComputePoints;
+    }
+
     private static readonly Bounds Map = new Bounds(new Vector3(4, 0, 4), new Vector3(8, 0, 8));
 
     private static int Quadrant(IDistributablePoint p) => (p.Position.x < 4 ? 0 : 1) + (p.Position.z < 4 ? 0 : 2);
@@ -187,5 +192,17 @@ public class Library1DistributorTests : EngineTest
         Assert.True(berths[0].IsFree);
         Assert.Equal(0.1f, berths[0].FreeTime, 3);
         Assert.Contains(points[0], Enumerable.Range(0, 50).Select(_ => distributor.SelectSpawnPoint(null)));
+
+        // Issue 13.16: a full set of neighbours gives up its farthest one for a nearer point.
+        var line = new[] { 0, 20, 30, 10 }.Select(x =>
+        {
+            var go = new GameObject("point" + x);
+            go.transform.position = new Vector3(x, 0, 0);
+            return (ISpawnPoint)go.AddComponent<Berth>();
+        }).ToList();
+        var nearest = new Neighbours();
+        MainScene.Set(nearest, "computePointsCount", 2);
+        nearest.Setup(line, ref occupied, ref freed);
+        Assert.Equal(new[] { 10f, 20f }, nearest.Of(line[0]).Keys.Select(p => p.GetPosition().x).OrderBy(x => x));
     }
 }

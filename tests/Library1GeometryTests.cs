@@ -33,6 +33,9 @@ public class Library1GeometryTests : EngineTest
         Assert.Equal(10f * (1f - Mathf.Exp(-1f)), 0f.Damp(10, 10, 0.1f), 3);
         Assert.Equal(8f, MathUtils.Round(7.3f, 2), 3);
         Assert.Equal(6f, MathUtils.Round(6.9f, 2), 3);
+        // Issue 13.13: variance 4 spreads the samples with a standard deviation of 2.
+        var samples = Enumerable.Range(0, 2000).Select(_ => MathUtils.RandomGaussian(1, 4).Item1).ToList();
+        Assert.InRange(samples.Select(x => (x - 1) * (x - 1)).Average(), 3.5f, 4.5f);
         Vector3 a = Vector3.zero, b = new Vector3(5, 5, 0), c = new Vector3(10, 0, 0), d = new Vector3(15, 5, 0);
         Near(c, MathUtils.GetBezierCurvePoint(a, b, c, 1));
         Near(new Vector3(5, 2.5f, 0), MathUtils.GetBezierCurvePoint(a, b, c, 0.5f));
@@ -66,6 +69,8 @@ public class Library1GeometryTests : EngineTest
         Assert.True(QuaternionUtils.GetRotation(Vector3.forward, Vector3.right, 0) == Quaternion.identity);
         Near(Vector3.right, QuaternionUtils.GetRotation(Vector3.forward, Vector3.back, 90, Vector3.up) * Vector3.forward);
         Assert.True(QuaternionUtils.GetRotation(Vector3.forward, Vector3.forward * 2, 45, Vector3.up) == Quaternion.identity);
+        // Issue 13.15: a full turn between opposite directions maps startDir onto endDir.
+        Near(Vector3.left, QuaternionUtils.GetRotation(Vector3.right, Vector3.left, 180, Vector3.up) * Vector3.right);
 
         Vector2 turned = new Vector2(1, 0).Rotate(90);
         Near(new Vector3(0, 1, 0), turned);
@@ -88,6 +93,8 @@ public class Library1GeometryTests : EngineTest
         Assert.True(VectorUtils.GetSegmentsIntersection3D(Vector3.zero, new Vector3(2, 0, 0), new Vector3(1, -1, 0), new Vector3(1, 1, 0), out var cross3));
         Near(new Vector3(1, 0, 0), cross3);
         Assert.False(VectorUtils.GetSegmentsIntersection3D(Vector3.zero, new Vector3(2, 0, 0), new Vector3(1, -1, 1), new Vector3(1, 1, 1), out _));
+        // Issue 13.17: lines that cross beyond both segments.
+        Assert.False(VectorUtils.GetSegmentsIntersection3D(Vector3.zero, new Vector3(1, 0, 0), new Vector3(3, 1, 0), new Vector3(3, 2, 0), out _));
     }
 
     [Fact]

@@ -123,9 +123,11 @@ namespace Telranex
         }
         
         public static (float,float) RandomGaussian(float mean = 0, float variance = 1) {
-            // Both samples share the same mean and are scaled by variance directly.
+            // Both samples share the same mean and are scaled by the standard deviation, the square
+            // root of the variance.
             var (x, y) = BoxMullerSample();
-            return (mean + x * variance, mean + y * variance);
+            var deviation = Mathf.Sqrt(variance);
+            return (mean + x * deviation, mean + y * deviation);
         }
 
         /// <summary>

@@ -59,9 +59,9 @@ namespace Telranex
                     rotAngle = Mathf.Clamp(rotAngle, 0, 180);
                     if (Mathf.Approximately(rotAngle, 180))
                     {
-                        // At a full 180 this returns an orientation looking along -startDir with
-                        // rotAxis as up, rather than a from-to rotation.
-                        return Quaternion.LookRotation(-startDir, rotAxis);
+                        // At a full 180 this is the turn from looking along startDir to looking
+                        // along -startDir, both with rotAxis as up.
+                        return Quaternion.LookRotation(-startDir, rotAxis) * Quaternion.Inverse(Quaternion.LookRotation(startDir, rotAxis));
                     }
                     else
                     {

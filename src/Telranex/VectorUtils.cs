@@ -57,12 +57,17 @@ namespace Telranex
             Vector3 cross = Vector3.Cross(d1, d2);
             Vector3 crossE = Vector3.Cross(e, d2);
             // The lines meet only if they are coplanar (e·(d1×d2) ≈ 0) and not parallel (cross is
-            // non-zero). Then t = ((e×d2)·(d1×d2)) / |d1×d2|² locates the point along d1.
+            // non-zero). Then t = ((e×d2)·(d1×d2)) / |d1×d2|² locates the point along d1, and u
+            // along d2; both must lie in [0, 1] for the segments to cross.
             if (Mathf.Abs(Vector3.Dot(e, cross)) < 0.0001f && cross.sqrMagnitude > 0.0001f)
             {
                 float t = Vector3.Dot(crossE, cross) / cross.sqrMagnitude;
-                intersection = p1 + d1 * t;
-                return true;
+                float u = Vector3.Dot(Vector3.Cross(e, d1), cross) / cross.sqrMagnitude;
+                if (t >= 0 && t <= 1 && u >= 0 && u <= 1)
+                {
+                    intersection = p1 + d1 * t;
+                    return true;
+                }
             }
             intersection = Vector3.zero;
             return false;

@@ -221,15 +221,15 @@ namespace Telranex.Spawn
                         var sqrDistance = (point.GetPosition() - spawnPoint.GetPosition()).sqrMagnitude;
 
                         // A point keeps at most computePointsCount neighbours. Once the set is
-                        // full, a newcomer replaces the first kept neighbour that is farther than
-                        // it, and is dropped if none is.
+                        // full, a newcomer replaces the farthest kept neighbour if that is farther
+                        // than it, and is dropped if none is.
                         if (computePoints.Count < computePointsCount)
                         {
                             computePoints.Add(point, sqrDistance);
                         }
                         else
                         {
-                            var difSpawnPoint = computePoints.FirstOrDefault(x => x.Value > sqrDistance).Key;
+                            var difSpawnPoint = IEnumerableExt.Max(computePoints, x => x.Value, x => x.Value > sqrDistance).Key;
                             // Key is null when no kept neighbour is farther.
                             if (difSpawnPoint != null)
                             {
