@@ -37,6 +37,17 @@ public class GUIDReferenceSystem
         cachedComponents.Remove(tag.GUID);
     }
     /// <summary>
+    /// Only the tag registered under its GUID is removed, so a tag that replaced it stays.
+    /// </summary>
+    public void UnregisterReferenceTag(GUIDReferenceTag tag)
+    {
+        if (GUIDToTag.TryGetValue(tag.GUID, out var registered) && registered == tag)
+        {
+            GUIDToTag.Remove(tag.GUID);
+            cachedComponents.Remove(tag.GUID);
+        }
+    }
+    /// <summary>
     /// Draws again until the GUID is unused, so it never matches a registered tag.
     /// </summary>
     public Guid GenerateGUID()

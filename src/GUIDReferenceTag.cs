@@ -27,6 +27,11 @@ public class GUIDReferenceTag : MonoBehaviour
     {
         GUIDReferenceSystem.Instance.RegisterReferenceTag(this);
     }
+
+    private void OnDestroy()
+    {
+        GUIDReferenceSystem.Instance.UnregisterReferenceTag(this);
+    }
     /// <summary>
     /// Reset runs in the editor when the component is added or reset. It assigns a new GUID only if
     /// none is stored.

@@ -135,6 +135,8 @@ public class Npc : MonoBehaviour
         {
             splineFollower.follow = false;
         }
+        // A return cut short by a new chase projects afresh when the player is lost again.
+        isReturningToSpline = false;
 
         // Aims at a point 80% of attackRange short of the player, so with range 3 it stops about
         // 2.4 units away, inside the attack distance.

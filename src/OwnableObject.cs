@@ -30,10 +30,10 @@ public abstract class OwnableObject<OwnerType, PointType> : MonoBehaviour, IDist
     {
         if (!ApplicationQuittingChecker.IsQuitting)
         {
-            Free();
-            Instances.Remove(this as PointType);
             if (owner != null)
                 Debug.LogError("Уничтожение объекта, который не освободили");
+            Free();
+            Instances.Remove(this as PointType);
         }
         
     }

@@ -72,7 +72,7 @@ namespace Telranex
                 {
                     var velocityDelta = targetVelocity - curVelocity;
                     
-                    var steerVector = velocityDelta.normalized * navAgent.acceleration * Time.deltaTime;
+                    var steerVector = velocityDelta.normalized * navAgent.acceleration * deltaTime;
                     newVelocity = curVelocity + steerVector;
                     
                     curSpeed = Mathf.Clamp(newVelocity.magnitude, 0, distanceToTarget);
@@ -99,9 +99,9 @@ namespace Telranex
                 var desiredVelocity = AreaOfZero(targetVelocity);
 
                 // Uses the turn as a fraction of 180 degrees, times the percentage. Example: 90
-                // degrees, 50 percent and Time.deltaTime 0.02 give 0.5 * 0.5 * 0.02 * 22.222,
+                // degrees, 50 percent and deltaTime 0.02 give 0.5 * 0.5 * 0.02 * 22.222,
                 // about 0.11, which cuts both speeds by 11%. Lerp clamps the factor to 1.
-                var dot = Mathf.Clamp(Vector3.Angle(oldVector, desiredVelocity) / 180, 0, 1) * (corneringSlowingPerc / 100) * Time.deltaTime *
+                var dot = Mathf.Clamp(Vector3.Angle(oldVector, desiredVelocity) / 180, 0, 1) * (corneringSlowingPerc / 100) * deltaTime *
                           22.222f;
                 curSpeed = Mathf.Lerp(curSpeed, 0, dot);
                 curFrameSpeed = Mathf.Lerp(curFrameSpeed, 0, dot);

@@ -29,6 +29,12 @@ namespace Telranex
             material = GetComponent<ParticleSystemRenderer>().material;
         }
 
+        private void OnDestroy()
+        {
+            // The instance taken from the renderer is this component's to release.
+            Destroy(material);
+        }
+
         void Update()
         {
             // Only one of Update and FixedUpdate advances the offset, chosen by useFixedUpdate.

@@ -241,6 +241,8 @@ namespace Telranex.UI
             CurValue = value;
             MaxValue = maxValue;
             TargetValue = value;
+            // No change is in progress after a jump, so the next one starts its own clock.
+            changeStartTime = notInitializedStartTime;
 
             mainMask.fillAmount = TargetValuePart;
 
