@@ -117,7 +117,7 @@ public class Library2ToolsTests : EngineTest
         float speed = 3;
         NavMeshAgentUtils.UpdateVelocity(agent, ref velocity, ref speed, 0.02f, 90, 50);
 
-        // Steers from (3,0,0) toward desired (0,0,3.5) by acceleration 8 * Time.deltaTime 0.02.
+        // Steers from (3,0,0) toward desired (0,0,3.5) by acceleration 8 * deltaTime 0.02.
         var expected = new Vector3(3, 0, 0) + new Vector3(-3, 0, 3.5f).normalized * 0.16f;
         Near(expected, velocity);
         Near(expected, agent.velocity);
