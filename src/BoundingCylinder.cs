@@ -9,7 +9,7 @@ public struct BoundingCylinder
     public readonly float radius;
     public readonly float height;
 
-    float bottomZ;
+    float bottomY;
 
     public BoundingCylinder(Vector3 center, float radius, float height)
     {
@@ -17,14 +17,13 @@ public struct BoundingCylinder
         this.radius = radius;
         this.height = height;
 
-        // The bottom height on Y, which IntersectRay compares with ray heights.
-        bottomZ = center.y - height / 2;
+        bottomY = center.y - height / 2;
     }
     
     public bool Contains(Vector3 point)
     {
         Vector3 local = WorldToLocal(point);
-        return local.x * local.x + local.z * local.z <= radius * radius && point.y >= bottomZ && point.y <= bottomZ + height;
+        return local.x * local.x + local.z * local.z <= radius * radius && point.y >= bottomY && point.y <= bottomY + height;
     }
 
     Vector3 WorldToLocal(Vector3 position)
@@ -66,7 +65,7 @@ public struct BoundingCylinder
         
         // Both roots are checked, so the nearer one ahead of the origin and within the height
         // range is returned.
-        if (t1 >= 0 && h1 >= bottomZ && h1 <= bottomZ + height)
+        if (t1 >= 0 && h1 >= bottomY && h1 <= bottomY + height)
         {
             if (t1 < distance)
             {
@@ -74,7 +73,7 @@ public struct BoundingCylinder
                 result = true;
             }
         }
-        if (t2 >= 0 && h2 >= bottomZ && h2 <= bottomZ + height)
+        if (t2 >= 0 && h2 >= bottomY && h2 <= bottomY + height)
         {
             if (t2 < distance)
             {

@@ -38,7 +38,7 @@ public class GameWindow : Window
     /// Called through Window; restarts the UI first so the ending panels and the black screen start
     /// hidden.
     /// </summary>
-    protected override void Initialze()
+    protected override void Initialize()
     {
         Restart();
 

@@ -103,8 +103,8 @@ public class RelativePointDistributor<Point> where Point : IDistributablePoint
             // points rank lower on the next call.
             foreach (var pointInfluenceWeight in pointToNeighborWeights[chosenPoint])
             {
-                var (anohterPoint, weight) = (pointInfluenceWeight.Key, pointInfluenceWeight.Value);
-                pointToOccupancy[anohterPoint] += weight;
+                var (anotherPoint, weight) = (pointInfluenceWeight.Key, pointInfluenceWeight.Value);
+                pointToOccupancy[anotherPoint] += weight;
             }
             freePoints.Remove(chosenPoint);
             busyPoints.Add(chosenPoint);
@@ -126,12 +126,12 @@ public class RelativePointDistributor<Point> where Point : IDistributablePoint
         {
             foreach (var pointInfluenceWeight in pointToNeighborWeights[point])
             {
-                var (anohterPoint, weight) = (pointInfluenceWeight.Key, pointInfluenceWeight.Value);
+                var (anotherPoint, weight) = (pointInfluenceWeight.Key, pointInfluenceWeight.Value);
                 // Clamped at zero and snapped to zero below 0.001 so float drift cannot leave
                 // small positive leftovers that would break ties between free points.
-                pointToOccupancy[anohterPoint] = Mathf.Clamp(pointToOccupancy[anohterPoint] - weight, 0, float.MaxValue);
-                if (pointToOccupancy[anohterPoint] < 0.001f || Mathf.Approximately(pointToOccupancy[anohterPoint], 0))
-                    pointToOccupancy[anohterPoint] = 0;
+                pointToOccupancy[anotherPoint] = Mathf.Clamp(pointToOccupancy[anotherPoint] - weight, 0, float.MaxValue);
+                if (pointToOccupancy[anotherPoint] < 0.001f || Mathf.Approximately(pointToOccupancy[anotherPoint], 0))
+                    pointToOccupancy[anotherPoint] = 0;
             }
             freePoints.Add(point);
             busyPoints.Remove(point);

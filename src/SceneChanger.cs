@@ -12,8 +12,8 @@ using UnityEngine.SceneManagement;
 public class SceneChanger : Singleton<SceneChanger>
 {
     public    delegate void           ChangeActiveSceneHandler(SceneId newActiveScene);
-    public    delegate void           SceneLoadingHandler(SceneId sceneName);
-    public    delegate void           SceneUnloadHandler(SceneId unloadedSceneName);
+    public    delegate void           SceneLoadingHandler(SceneId sceneId);
+    public    delegate void           SceneUnloadHandler(SceneId unloadedSceneId);
     public enum                       SceneId
     {
         None,
@@ -300,8 +300,8 @@ public class SceneChanger : Singleton<SceneChanger>
             {
                 // A frame passes after sceneLoadStartEvent before the load starts.
                 yield return null;
-                var unloadingOperation = SceneManager.LoadSceneAsync(sceneToLoad.Name, loadSceneMode);
-                yield return new WaitUntil(() => unloadingOperation.isDone);
+                var loadingOperation = SceneManager.LoadSceneAsync(sceneToLoad.Name, loadSceneMode);
+                yield return new WaitUntil(() => loadingOperation.isDone);
             }
             else
             {

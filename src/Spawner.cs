@@ -91,7 +91,7 @@ public abstract class Spawner<TSpawner, TSpawnObjectData, TSpawnObject> : Single
     private const float updateCycleDuration = 0.1f;
     private Timer updateTimer = new Timer(updateCycleDuration, 0f);
     private HashSet<TSpawnObjectData> dataPool; //expensive to create/destroy
-    protected abstract void InitialzeSpawner();
+    protected abstract void InitializeSpawner();
     protected abstract void OnSpawnerDestroy();
     protected abstract void OnInitialized();
     protected abstract void FillPool();
@@ -152,7 +152,7 @@ public abstract class Spawner<TSpawner, TSpawnObjectData, TSpawnObject> : Single
         UnspawnObjectsInRange = new HashSet<TSpawnObjectData>(maxObjectsCount);
         dataPool = new HashSet<TSpawnObjectData>(maxObjectsCount);
 
-        InitialzeSpawner();
+        InitializeSpawner();
 
         FillPool();
 

@@ -91,9 +91,9 @@ public static class Vector3Ext
          
         // Offset of the infinite line from the origin, perpendicular to AB, so projecting onto AB
         // and adding it puts the point on the line through both endpoints.
-        Vector3 uselessPart = lineSegmentPoint1 - Vector3.Project(lineSegmentPoint1, AB);
+        Vector3 lineOffset = lineSegmentPoint1 - Vector3.Project(lineSegmentPoint1, AB);
          
-        Vector3 result = Vector3.Project(sourcePosition, AB) + uselessPart;
+        Vector3 result = Vector3.Project(sourcePosition, AB) + lineOffset;
 
         // A projection outside the endpoints' bounding box on any axis is clamped to the nearer
         // endpoint.

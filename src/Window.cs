@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the UI windows: opening and closing show and hide the window's GameObject, and the UI
-/// initialization hands on to the window's own Initialze.
+/// initialization hands on to the window's own Initialize.
 /// </summary>
 public abstract class Window : MonoBehaviour, IInitializableUI
 {
@@ -18,8 +18,8 @@ public abstract class Window : MonoBehaviour, IInitializableUI
 
     public void OnInitializeUI()
     {
-        Initialze();
+        Initialize();
     }
 
-    protected abstract void Initialze();
+    protected abstract void Initialize();
 }

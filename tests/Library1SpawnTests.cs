@@ -22,7 +22,7 @@ public class Library1SpawnTests : EngineTest
         public float range = 10;
         public readonly List<string> log = new List<string>();
 
-        protected override void InitialzeSpawner() { }
+        protected override void InitializeSpawner() { }
         protected override void OnSpawnerDestroy() { }
         protected override void OnInitialized() { }
         protected override void FillPool() { }
