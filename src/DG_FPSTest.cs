@@ -14,6 +14,6 @@ public class DG_FPSTest: MonoBehaviour
     {
         // The magnitude runs from targetFPS to targetFPS+spread, truncated; with 30 and 10 that is
         // 30 to 40. The sign is random, and Mathf.Sign(0) gives +1.
-        Application.targetFrameRate = (int)(targetFPS + UnityEngine.Random.Range(0f, (float)spread)) * (int)Mathf.Sign(UnityEngine.Random.Range(-1f, 1f));
+        Application.targetFrameRate = (int)(targetFPS + UnityEngine.Random.Range(0f, spread)) * (int)Mathf.Sign(UnityEngine.Random.Range(-1f, 1f));
     }
 }

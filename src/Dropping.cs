@@ -24,7 +24,7 @@ public class Dropping {
         Flying,
         FlyEnding
     }
-    private   new Rigidbody rigidbody;
+    private Rigidbody rigidbody;
     
     private SetupArgs setupArgs;
     private State    curState;

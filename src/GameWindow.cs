@@ -118,8 +118,7 @@ public class GameWindow : Window
         while (time < blackScreenFadeInDuration)
         {
             time += Time.unscaledDeltaTime;
-            var val = time / blackScreenFadeInDuration;
-            col.a = Mathf.Clamp01(val);
+            col.a = Mathf.Clamp01(time / blackScreenFadeInDuration);
             blackScreenPanel.color = col;
             await UniTask.Yield();
         }
@@ -147,8 +146,7 @@ public class GameWindow : Window
         while (time < blackScreenFadeInDuration)
         {
             time += Time.unscaledDeltaTime;
-            var val = time / blackScreenFadeInDuration;
-            col.a = Mathf.Clamp01(val);
+            col.a = Mathf.Clamp01(time / blackScreenFadeInDuration);
             blackScreenPanel.color = col;
             await UniTask.Yield();
         }

@@ -166,9 +166,7 @@ public class GridPointDistributor
 
         // The four children of cellIndex in the next finer grid; at level 0 with cell zero this
         // covers the whole 2x2 root grid.
-        var w = AscendDetailLevel(cellIndex);
-        Vector2Int botLeftIndices = w.Item1;
-        Vector2Int topRightIndices = w.Item2;
+        var (botLeftIndices, topRightIndices) = AscendDetailLevel(cellIndex);
 
         // indexing of cells in grid at final level of detail -------------------------------> x
         // +-----+-----+-----+-----+-----+-----+-----+-----+

@@ -32,11 +32,10 @@ public class PlayerMovement : MonoBehaviour, IInteractionSpot
     {
         get
         {
-            RaycastHit raycastHit;
             // Casts a slightly shrunken capsule half a unit down against the ground layers; the
             // cached field is overwritten on every read, so each access costs a physics query.
             _isGrounded = PlayerCapsuleColliderCast(Vector3.down, distance: 0.5f,
-                hit: out raycastHit, (int)groundLayerMask);
+                hit: out _, groundLayerMask);
             return _isGrounded;
         }
     }
@@ -79,7 +78,7 @@ public class PlayerMovement : MonoBehaviour, IInteractionSpot
         {
             // Only the count of overlaps matters; the five-slot buffer is never read, so more than
             // five overlaps still counts as being on a jump surface.
-            if (Physics.OverlapBoxNonAlloc(JumpBox.transform.position, JumpBox.transform.lossyScale / 2f, tempColliders, JumpBox.transform.rotation, (int)groundLayerMask) == 0)
+            if (Physics.OverlapBoxNonAlloc(JumpBox.transform.position, JumpBox.transform.lossyScale / 2f, tempColliders, JumpBox.transform.rotation, groundLayerMask) == 0)
             {
                 _isOnJumpSurface = false;
             }
@@ -114,8 +113,7 @@ public class PlayerMovement : MonoBehaviour, IInteractionSpot
 
             // Camera forward is flattened onto the ground plane, so looking straight down or up
             // shrinks this velocity toward zero.
-            Vector3 desiredVelocity = projectedCameraLookDirection * (inputDirection.magnitude * MaxMoveSpeed);
-            return desiredVelocity;
+            return projectedCameraLookDirection * (inputDirection.magnitude * MaxMoveSpeed);
         }
     }
 
@@ -209,14 +207,12 @@ public class PlayerMovement : MonoBehaviour, IInteractionSpot
 
         // The radius is shrunk by 0.015 and the distance extended by the same amount plus 0.01, so
         // contacts touching the sides register less and those just below the feet still count.
-        bool result = Physics.CapsuleCast(point1, point2,
+        return Physics.CapsuleCast(point1, point2,
             radius: charController.radius - 0.015f,
             direction,
             out hit,
             maxDistance: distance + 0.015f + 0.010f,
             layerMask);
-
-        return result;
     }
 
     private void JumpAndGravity(float deltaTime)

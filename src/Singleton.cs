@@ -22,13 +22,13 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
         {
             // Lazy lookup includes inactive objects; returns null when no object of type T is in
             // the scene.
-            if (Singleton<T>.instance == null)
+            if (instance == null)
             {
                 var any = FindAnyObjectByType<T>(FindObjectsInactive.Include);
-                if (any != (UnityEngine.Object)null)
+                if (any != null)
                     any.InitializeSingleton();
             }
-            return Singleton<T>.instance;
+            return instance;
         }
     }
 
@@ -36,15 +36,15 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
     {
         get
         {
-            if (Singleton<T>.exists || (UnityEngine.Object)Singleton<T>.instance != (UnityEngine.Object)null)
+            if (exists || instance != null)
                 return true;
             // The scene search runs at most once; after a negative result Exists stays false
             // unless an instance initializes later.
-            if (!Singleton<T>.existenceChecked)
+            if (!existenceChecked)
             {
-                Singleton<T>.exists = (UnityEngine.Object)FindAnyObjectByType<T>(FindObjectsInactive.Include) != (UnityEngine.Object)null;
-                Singleton<T>.existenceChecked = true;
-                return Singleton<T>.exists;
+                exists = FindAnyObjectByType<T>(FindObjectsInactive.Include) != null;
+                existenceChecked = true;
+                return exists;
             }
             return false;
         }
@@ -62,10 +62,10 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
     private void OnDestroy()
     {
         // The registered instance going away lets a later object of T become the singleton.
-        if ((UnityEngine.Object)Singleton<T>.instance == (UnityEngine.Object)this)
+        if (instance == this)
         {
-            Singleton<T>.instance = null;
-            Singleton<T>.IsSingletonInitialized = false;
+            instance = null;
+            IsSingletonInitialized = false;
         }
         OnSingletonDestroy();
     }
@@ -74,22 +74,22 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
     {
         // A second object reaching initialization destroys itself and keeps the first registered
         // instance.
-        if (Singleton<T>.IsSingletonInitialized)
+        if (IsSingletonInitialized)
         {
-            if ((UnityEngine.Object)Singleton<T>.instance != (UnityEngine.Object)this)
+            if (instance != this)
             {
                 Destroy(gameObject);
-                Debug.LogError("Multiple instances of singleton. " + Singleton<T>.instance);
+                Debug.LogError("Multiple instances of singleton. " + instance);
             }
         }
         else
         {
             // Instance is assigned before OnSingletonInitialize so the hook can already use
             // Instance; the flag and event follow only after the hook returns.
-            Singleton<T>.instance = this as T;
+            instance = this as T;
             OnSingletonInitialize();
-            Singleton<T>.IsSingletonInitialized = true;
-            Singleton<T>.Initialized?.Invoke(this, EventArgs.Empty);
+            IsSingletonInitialized = true;
+            Initialized?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -35,10 +35,10 @@ public static class TransformExtension
     /// <summary>
     /// Finds a child by path using recursion
     /// </summary>
-    public static UnityEngine.Transform FindByPath(this UnityEngine.Transform sourceTransform, string path)
+    public static Transform FindByPath(this Transform sourceTransform, string path)
     {
         string name;
-        int index = path.IndexOf(char.Parse("/"));
+        int index = path.IndexOf('/');
         if (index != -1)
         {
             name = path.Substring(0, index);
@@ -49,7 +49,7 @@ public static class TransformExtension
             return sourceTransform.Find(path);
         }
 
-        UnityEngine.Transform element = sourceTransform.Find(name);
+        Transform element = sourceTransform.Find(name);
         if (element != null)
         {
             string subString = path.Substring(name.Length + 1, path.Length - name.Length - 1);
