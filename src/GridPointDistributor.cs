@@ -286,12 +286,12 @@ public class GridPointDistributor
         int GetFirstAscendNumber(int sourceNumber)
         {
             // Example: parent x 3 covers children x 6 and 7.
-            return sourceNumber * 2;
+            return sourceNumber * baseGridSize;
         }
 
         int GetSecondAscendNumber(int sourceNumber)
         {
-            return sourceNumber * 2 + 2 - 1;
+            return sourceNumber * baseGridSize + baseGridSize - 1;
         }
 
         Vector2Int botLeftIndices = new(GetFirstAscendNumber(cellIndex.x), GetFirstAscendNumber(cellIndex.y));
