@@ -23,9 +23,9 @@ public class Library1GeometryTests : EngineTest
         Assert.Empty(MathUtils.SolveQuadraticEquation(1, 0, 1));
         Assert.Equal(4f, MathUtils.Proportion(2, 6, 3), 3);
         Assert.Equal(5f, CalculationsHelpUtils.CalculateProp(10, 3, 6), 3);
-        Assert.Equal(220f, MathUtils.CalculcatePBF(200, 5, 3), 3);
-        Assert.Equal(220f, CalculationsHelpUtils.CalculcatePBF(200, 5, 3), 3);
-        Assert.Equal(200f, CalculationsHelpUtils.CalculcatePBF(200, 5, 0), 3);
+        Assert.Equal(220f, MathUtils.CalculatePBF(200, 5, 3), 3);
+        Assert.Equal(220f, CalculationsHelpUtils.CalculatePBF(200, 5, 3), 3);
+        Assert.Equal(200f, CalculationsHelpUtils.CalculatePBF(200, 5, 0), 3);
         Assert.Equal(Mathf.PI / 2, MathUtils.ArcCotangent(0), 4);
         Assert.Equal(0.5f, MathUtils.SinSmoothing(0.5f), 4);
         Assert.Equal(1f, MathUtils.SinSmoothing(1f), 4);

@@ -40,15 +40,15 @@ namespace Telranex
             Bounds parentBounds = parent;
             Vector3 furthestCorner = IEnumerableExt.Max(corners, corner => (parentBounds.center - corner).sqrMagnitude);
 
-            float furtherestDistance = float.MinValue;
+            float furthestDistance = float.MinValue;
             for (int i = 0; i < corners.Count; ++i)
             {
                 Vector3 corner = corners[i];
                 float distance = (parent.center - corner).sqrMagnitude;
-                if (distance > furtherestDistance)
+                if (distance > furthestDistance)
                 {
                     furthestCorner = corner;
-                    furtherestDistance = distance;
+                    furthestDistance = distance;
                 }
             }
 
@@ -63,9 +63,9 @@ namespace Telranex
             if (boundDirection == BoundDirection.ToCenter)
             {
                 Vector3 centerDirection = parent.center - child.center;
-                parent.IntersectRay(new Ray(furthestCorner, centerDirection), out float center_distance);
+                parent.IntersectRay(new Ray(furthestCorner, centerDirection), out float centerDistance);
 
-                Vector3 newCenter = child.center + centerDirection.normalized * center_distance;
+                Vector3 newCenter = child.center + centerDirection.normalized * centerDistance;
                 child.center = newCenter;
             }
             else if (boundDirection == BoundDirection.ToNearestPosition)

@@ -23,7 +23,7 @@ namespace Telranex
         /// Clamping makes level 1 return value unchanged. pbf is a percentage gained per level
         /// above 1, e.g. value 200, pbf 5, level 3 gives 220.
         /// </summary>
-        public static float CalculcatePBF(float value, float pbf, int level)
+        public static float CalculatePBF(float value, float pbf, int level)
         {
             level = Mathf.Clamp(level, 1, int.MaxValue);
 

@@ -45,16 +45,16 @@ namespace Telranex
         /// </summary>
         public static float InvertAngle(float angle)
         {
-            float lowestAngle = 0;
+            float invertedAngle = 0;
             if (angle > 0)
             {
-                lowestAngle = angle - 360f;
+                invertedAngle = angle - 360f;
             }
             else
             {
-                lowestAngle = 360f + angle;
+                invertedAngle = 360f + angle;
             }
-            return lowestAngle;
+            return invertedAngle;
         }
     }
 }

@@ -66,10 +66,10 @@ namespace Telranex
         {
             protected override System.Net.WebRequest GetWebRequest(Uri address)
             {
-                System.Net.WebRequest w = base.GetWebRequest(address);
+                System.Net.WebRequest request = base.GetWebRequest(address);
                 // 4 seconds per request, so CheckConnection can block about 8 seconds.
-                w.Timeout = 4000; // Милисекунды
-                return w;
+                request.Timeout = 4000; // Милисекунды
+                return request;
             }
         }
     }

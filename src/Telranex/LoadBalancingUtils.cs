@@ -11,7 +11,7 @@ namespace Telranex
         {
             int tickRate = 60;
 
-            int lastTimeCount = UnityEngine.Time.frameCount;
+            int frameCount = UnityEngine.Time.frameCount;
 
             int loadFactor = (int)(tickRate * cycleDuration);
             if (loadFactor == 0)
@@ -19,9 +19,9 @@ namespace Telranex
                 loadFactor = 1;
             }
 
-            int e = lastTimeCount % loadFactor;
-            int y = elementIndex % loadFactor;
-            return e == y;
+            int frameSlot = frameCount % loadFactor;
+            int elementSlot = elementIndex % loadFactor;
+            return frameSlot == elementSlot;
         }
     }
 }

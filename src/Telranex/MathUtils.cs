@@ -101,7 +101,7 @@ namespace Telranex
         /// Level is clamped to at least 1, so level 1 returns value unchanged. Example: value 200,
         /// pbf 5, level 3 gives sumPBF 10 and 200 + 2 * 10 = 220.
         /// </summary>
-        public static float CalculcatePBF(float value, float pbf, int level)
+        public static float CalculatePBF(float value, float pbf, int level)
         {
             level = Mathf.Clamp(level, 1, int.MaxValue);
             var sumPBF = pbf * (level - 1);

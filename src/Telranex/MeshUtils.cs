@@ -27,7 +27,7 @@ namespace Telranex
             // last point exactly on +angle / 2. Example: angle 90 with 4 points gives -45, -15,
             // 15, 45.
             var currentAngle = -angle / 2;
-            var radiansStep = angle / (arcPointsCount - 1);
+            var angleStep = angle / (arcPointsCount - 1);
 
             // Vertex 0 is the center, and arc points occupy 1..arcPointsCount.
             vertices[0] = Vector3.zero;
@@ -52,7 +52,7 @@ namespace Telranex
                     triangleIndex += 3;
                 }
 
-                currentAngle += radiansStep; // следующий шаг по углу
+                currentAngle += angleStep; // следующий шаг по углу
             }
 
             mesh.vertices = vertices;
@@ -66,8 +66,8 @@ namespace Telranex
         {
             // thicknessAngle is in degrees and becomes a height at the outer radius. Example:
             // endRadius 10 with thicknessAngle 90 gives 10 * tan(45) * 2 = 20.
-            var halfAngle = endRadius * Mathf.Tan(thicknessAngle / 2 * Mathf.Deg2Rad) * 2;
-            return CreateSectorVolume(angle, startRadius, endRadius, arcPointsCount, halfAngle);
+            var largerArcThickness = endRadius * Mathf.Tan(thicknessAngle / 2 * Mathf.Deg2Rad) * 2;
+            return CreateSectorVolume(angle, startRadius, endRadius, arcPointsCount, largerArcThickness);
         }
 
         public static Mesh CreateSectorVolume(float angle, float startRadius, float endRadius, int arcPointsCount, float largerArcThickness = 0f)
@@ -100,7 +100,7 @@ namespace Telranex
             var triangles = new int[trianglesCount];
 
             var currentAngle = -angle / 2;
-            var radiansStep = angle / (arcPointsCount - 1);
+            var angleStep = angle / (arcPointsCount - 1);
 
             vertices[0] = Vector3.zero;
             vertices[1] = Vector3.zero;
@@ -159,7 +159,7 @@ namespace Telranex
                     AddTriangle(vertexIndex - 4, vertexIndex - 1, vertexIndex, ref triangleIndex);
                 }
 
-                currentAngle += radiansStep; // следующий шаг по углу
+                currentAngle += angleStep; // следующий шаг по углу
             }
 
             // и триангулируем верх последюего сегмента объемной полоски, который показывает, где именно игрок стоит на вылеченном расстоянии

@@ -23,10 +23,10 @@ namespace Telranex
             var prevSpeed = curSpeed;
             curSpeed = Mathf.Clamp(curSpeed + acceleration * deltaTime, minSpeed, maxSpeed);
             var speedDelta = curSpeed - prevSpeed;
-            var acclerationTime = speedDelta / acceleration;//прошедшее время ускорения
+            var accelerationTime = speedDelta / acceleration;//прошедшее время ускорения
             var avgSpeed = prevSpeed + (speedDelta / 2f); // средняя скорость за ускорение
 
-            curFrameSpeed = (avgSpeed * acclerationTime / deltaTime) + (curSpeed * (deltaTime - acclerationTime) / deltaTime); // скорость за кадр
+            curFrameSpeed = (avgSpeed * accelerationTime / deltaTime) + (curSpeed * (deltaTime - accelerationTime) / deltaTime); // скорость за кадр
         }
 
         /// <summary>

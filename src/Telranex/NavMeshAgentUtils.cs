@@ -101,10 +101,10 @@ namespace Telranex
                 // Uses the turn as a fraction of 180 degrees, times the percentage. Example: 90
                 // degrees, 50 percent and deltaTime 0.02 give 0.5 * 0.5 * 0.02 * 22.222,
                 // about 0.11, which cuts both speeds by 11%. Lerp clamps the factor to 1.
-                var dot = Mathf.Clamp(Vector3.Angle(oldVector, desiredVelocity) / 180, 0, 1) * (corneringSlowingPerc / 100) * deltaTime *
+                var slowingFactor = Mathf.Clamp(Vector3.Angle(oldVector, desiredVelocity) / 180, 0, 1) * (corneringSlowingPerc / 100) * deltaTime *
                           22.222f;
-                curSpeed = Mathf.Lerp(curSpeed, 0, dot);
-                curFrameSpeed = Mathf.Lerp(curFrameSpeed, 0, dot);
+                curSpeed = Mathf.Lerp(curSpeed, 0, slowingFactor);
+                curFrameSpeed = Mathf.Lerp(curFrameSpeed, 0, slowingFactor);
 
                 // The agent moves at the frame average, while curVelocity keeps the end-of-frame
                 // speed for the next call.
@@ -135,8 +135,8 @@ namespace Telranex
             
             // Example: speedMaximum 6 with deceleration 3 gives 2 s to stop and a brake distance
             // of 6.
-            var breakTime = speedMaximum / deceleration; // секунды чтобы дойти до 0 скорости
-            var brakeDistance = speedMaximum * breakTime / 2; // расстояние которое мы проходим с равномерным торможением.
+            var brakeTime = speedMaximum / deceleration; // секунды чтобы дойти до 0 скорости
+            var brakeDistance = speedMaximum * brakeTime / 2; // расстояние которое мы проходим с равномерным торможением.
             var distanceToStop = Mathf.Clamp(agent.remainingDistance - agent.stoppingDistance, 0, float.MaxValue);
 
             //если расстояние больше, чем расстояние которое мы проходим при торможении, то движемся равномерно с ускорением, иначе - замедляемся
@@ -147,7 +147,7 @@ namespace Telranex
             }
             else
             {
-                speed = MovementUtils.CalculateSpeedWithCustomBrake(distanceToStop, speedMaximum, breakTime);
+                speed = MovementUtils.CalculateSpeedWithCustomBrake(distanceToStop, speedMaximum, brakeTime);
             }
 
             //если до конечной точки осталось 0, то тормозим до 0

@@ -58,12 +58,12 @@ namespace Telranex
                 var destinationDirection = destination - sourcePosition;
                 var horizontalDirection = new Vector3(destinationDirection.x, 0, destinationDirection.z);
 
-                var djValue = destinationDirection.y;
+                var heightDifference = destinationDirection.y;
                 var flyingTime = horizontalDirection.magnitude / horizontalSpeed;
                 // Solves dy = vy*t + g*t²/2 for vy. Example: horizontal distance 6 at speed 3
                 // gives t = 2; with dy 0 and g -10, vy = 10.
-                var jXAcceleration = (djValue - gravity * flyingTime * flyingTime / 2) / flyingTime;
-                var dropForce = horizontalDirection.normalized * horizontalSpeed + Vector3.up * jXAcceleration;
+                var verticalSpeed = (heightDifference - gravity * flyingTime * flyingTime / 2) / flyingTime;
+                var dropForce = horizontalDirection.normalized * horizontalSpeed + Vector3.up * verticalSpeed;
                 dropElementsForces.Add(dropForce);
             }
 
@@ -90,13 +90,13 @@ namespace Telranex
                 // Needs negative gravity. Example: maxHeight 5 and g -10 give upTime 1 and vy 10,
                 // which peaks exactly 5 above the source.
                 var upTime = Mathf.Sqrt(maxHeight / (-.5f * gravity));
-                var jXAcceleration = (maxHeight - gravity * upTime * upTime / 2) / upTime;
+                var verticalSpeed = (maxHeight - gravity * upTime * upTime / 2) / upTime;
                 // Equal rise and fall times assume landing at source height, so horizontal speed
                 // covers the distance in 2 * upTime.
                 var downTime = upTime;
                 var totalTime = upTime + downTime;
                 var horizontalSpeed = horizontalDirection.magnitude / totalTime;
-                var dropForce = horizontalDirection.normalized * horizontalSpeed + Vector3.up * jXAcceleration;
+                var dropForce = horizontalDirection.normalized * horizontalSpeed + Vector3.up * verticalSpeed;
                 dropElementsForces.Add(dropForce);
             }
 
@@ -127,9 +127,9 @@ namespace Telranex
                 {
                     sectorAngle = Random.Range(0, horizontalAngle);
                     var sectorRadius = Random.Range(minRadius, maxRadius);
-                    var localDikection = (Quaternion.AngleAxis(sectorAngle - horizontalAngle / 2, Vector3.up) *
+                    var localDirection = (Quaternion.AngleAxis(sectorAngle - horizontalAngle / 2, Vector3.up) *
                                           normalizedDirection) * sectorRadius;
-                    currentDirections.Add(localDikection);
+                    currentDirections.Add(localDirection);
                 }
 
                 if (resultDirections.Count > 0)
