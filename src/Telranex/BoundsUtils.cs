@@ -37,8 +37,7 @@ namespace Telranex
             corners.Add(new Vector3(child.max.x, child.max.y, child.min.z));
             corners.Add(new Vector3(child.max.x, child.max.y, child.max.z));
 
-            Bounds parentBounds = parent;
-            Vector3 furthestCorner = IEnumerableExt.Max(corners, corner => (parentBounds.center - corner).sqrMagnitude);
+            Vector3 furthestCorner = IEnumerableExt.Max(corners, corner => (parent.center - corner).sqrMagnitude);
 
             float furthestDistance = float.MinValue;
             for (int i = 0; i < corners.Count; ++i)
@@ -65,8 +64,7 @@ namespace Telranex
                 Vector3 centerDirection = parent.center - child.center;
                 parent.IntersectRay(new Ray(furthestCorner, centerDirection), out float centerDistance);
 
-                Vector3 newCenter = child.center + centerDirection.normalized * centerDistance;
-                child.center = newCenter;
+                child.center += centerDirection.normalized * centerDistance;
             }
             else if (boundDirection == BoundDirection.ToNearestPosition)
             {
@@ -130,9 +128,7 @@ namespace Telranex
                 UnityEngine.Random.Range(bounds.min.z, bounds.max.z)
             );
 
-            var result = bounds.center + boundsRotation * (randomPoint - bounds.center);
-
-            return result;
+            return bounds.center + boundsRotation * (randomPoint - bounds.center);
         }
     }
 }

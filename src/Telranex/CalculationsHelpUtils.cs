@@ -14,9 +14,7 @@ namespace Telranex
                 Debug.LogError("Деление на 0");
             }
 
-            var result = (y1 / y2) * x2;
-
-            return result;
+            return (y1 / y2) * x2;
         }
 
         /// <summary>
@@ -29,9 +27,7 @@ namespace Telranex
 
             float incomePerLevel = pbf * (level - 1);
 
-            var result = value + (value / 100) * incomePerLevel;
-
-            return result;
+            return value + (value / 100) * incomePerLevel;
         }
     }
 }

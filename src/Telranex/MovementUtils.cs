@@ -43,8 +43,7 @@ namespace Telranex
 
             // это наш скалярный параметр t. 0 при t=0, 1 при t=distanceToBrake
             float t = Mathf.Clamp01(1 - (remainingDistance / distanceToBrake));
-            var negSpeed = Mathf.Lerp(preferredSpeed, 0, t);
-            return negSpeed;
+            return Mathf.Lerp(preferredSpeed, 0, t);
         }
     }
 }
