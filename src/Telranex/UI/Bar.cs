@@ -285,7 +285,7 @@ namespace Telranex.UI
 
             // Only the first change of a run starts the clock; further calls while animating keep
             // the curve and increase delay going from the original start.
-            if (!Mathf.Approximately(CurValue, TargetValue) && Mathf.Approximately(changeStartTime, 0))
+            if (!Mathf.Approximately(CurValue, TargetValue) && Mathf.Approximately(changeStartTime, notInitializedStartTime))
                 changeStartTime = Time;
 
             UpdateValueTextAndIcon();
