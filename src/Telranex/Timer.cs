@@ -74,7 +74,7 @@ namespace Telranex
 
             // The clamp keeps timeLeft within [0, Interval], so a negative deltaTime can add time
             // but never past the interval.
-            timeLeft = Mathf.Clamp(timeLeft - deltaTime, 0, Interval);
+            timeLeft = Mathf.Clamp(timeLeft - deltaTime, minimum, Interval);
         }
 
         public void Restart()
@@ -99,8 +99,8 @@ namespace Telranex
         {
             isFirstPass = false;
             interval = newInterval;
-            timePassed = Mathf.Clamp(timePassed, 0, newInterval);
-            timeLeft = Mathf.Clamp(newInterval - timePassed, 0, Interval);
+            timePassed = Mathf.Clamp(timePassed, minimum, newInterval);
+            timeLeft = Mathf.Clamp(newInterval - timePassed, minimum, Interval);
         }
 
         public void Pause()
