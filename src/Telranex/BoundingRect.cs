@@ -45,10 +45,10 @@ namespace Telranex
 
             // The ray from the outside point toward the center enters at the nearest edge along
             // that line, so moving that far lands on the boundary.
-            var directionToPlayer = Bounds.center - unboundedPoint;
-            Bounds.IntersectRay(new Ray(unboundedPoint, directionToPlayer), out var ontoZeroOffsetDistance);
+            var directionToCenter = Bounds.center - unboundedPoint;
+            Bounds.IntersectRay(new Ray(unboundedPoint, directionToCenter), out var distanceToBounds);
 
-            var boundedPoint = unboundedPoint + directionToPlayer.normalized * ontoZeroOffsetDistance;
+            var boundedPoint = unboundedPoint + directionToCenter.normalized * distanceToBounds;
             boundedPoint.z = offset;
             return boundedPoint;
         }
@@ -75,19 +75,19 @@ namespace Telranex
 
                 // The farthest corner has the largest offset on both axes, so if it is inside, the
                 // whole rect is.
-                var maxDistanceToOtherBoundsCenter = corners[0];
+                var farthestCorner = corners[0];
                 var maxDistance = float.MinValue;
                 foreach (var corner in corners)
                 {
                     var distance = (corner - Bounds.center).sqrMagnitude;
                     if (distance > maxDistance)
                     {
-                        maxDistanceToOtherBoundsCenter = corner;
+                        farthestCorner = corner;
                         maxDistance = distance;
                     }
                 }
 
-                if (Bounds.Contains(maxDistanceToOtherBoundsCenter))
+                if (Bounds.Contains(farthestCorner))
                 {
                     return otherBounds.center;
                 }
@@ -96,7 +96,7 @@ namespace Telranex
 
                 // Moves the center toward this center by the distance the farthest corner needs to
                 // reach the boundary.
-                Bounds.IntersectRay(new Ray(maxDistanceToOtherBoundsCenter, direction), out var distanceToBounds);
+                Bounds.IntersectRay(new Ray(farthestCorner, direction), out var distanceToBounds);
                 return otherBounds.center + direction.normalized * distanceToBounds;
             }
             else if (boundDirection == BoundDirection.ClosestPoint)

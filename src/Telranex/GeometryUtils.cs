@@ -77,22 +77,22 @@ namespace Telranex
         /// Sorts the caller's list in place and needs at least one element. Ties keep the lowest
         /// gap because the comparison is strict.
         /// </summary>
-        static (float left, float right) GetAnglesWithBiggestGap(List<float> forceAngles)
+        static (float left, float right) GetAnglesWithBiggestGap(List<float> angles)
         {
-            forceAngles.Sort((x, y) => x.CompareTo(y));
+            angles.Sort((x, y) => x.CompareTo(y));
 
             float left = 0;
-            float right = forceAngles[forceAngles.Count - 1];
+            float right = angles[angles.Count - 1];
             float gap = 0;
 
-            for (int i = 0; i < forceAngles.Count - 1; i++)
+            for (int i = 0; i < angles.Count - 1; i++)
             {
-                float currentAngle = forceAngles[i];
-                float delta = forceAngles[i + 1] - currentAngle;
+                float currentAngle = angles[i];
+                float delta = angles[i + 1] - currentAngle;
                 if (delta > gap)
                 {
-                    left = forceAngles[i];
-                    right = forceAngles[i + 1];
+                    left = angles[i];
+                    right = angles[i + 1];
                     gap = delta;
                 }
             }

@@ -229,11 +229,11 @@ namespace Telranex.Spawn
                         }
                         else
                         {
-                            var difSpawnPoint = IEnumerableExt.Max(computePoints, x => x.Value, x => x.Value > sqrDistance).Key;
+                            var farthestPoint = IEnumerableExt.Max(computePoints, x => x.Value, x => x.Value > sqrDistance).Key;
                             // Key is null when no kept neighbour is farther.
-                            if (difSpawnPoint != null)
+                            if (farthestPoint != null)
                             {
-                                computePoints.Remove(difSpawnPoint);
+                                computePoints.Remove(farthestPoint);
                                 computePoints.Add(point, sqrDistance);
                             }
                         }
